@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using NetOffice.OfficeApi;
-using SDBase;
 using SDImages;
 using BelmeTo;
 using EvveTia.Forms;
@@ -411,11 +410,10 @@ namespace EvveTia
 						if (settings.WordApplication.VBE.ActiveCodePane != null && ((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).Name == frmX.CurrentTask.CurrentSelection.Modulename)
 						{
 							int iL_Start = frmX.CurrentTask.CurrentSelection.StartLine;
-							// The deleted block spans EndLine - StartLine + 1 lines plus one more,
-							// e.g. StartLine 10 and EndLine 14 delete 6 lines from line 10. The
-							// two inserts below are placed relative to this range and must stay in
-							// step with it.
-							int iLinesToReplace = frmX.CurrentTask.CurrentSelection.EndLine - frmX.CurrentTask.CurrentSelection.StartLine + 2;
+							// The deleted block spans StartLine to EndLine (1-based, inclusive), e.g.
+							// StartLine 10 and EndLine 14 delete 5 lines from line 10; the new code
+							// goes in at StartLine.
+							int iLinesToReplace = frmX.CurrentTask.CurrentSelection.EndLine - frmX.CurrentTask.CurrentSelection.StartLine + 1;
 							settings.LogEvent("Replacing Code Lines " + iL_Start + "(" + iLinesToReplace + ")", false);
 
 							((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).DeleteLines(iL_Start, iLinesToReplace);
@@ -424,8 +422,7 @@ namespace EvveTia
 
 							settings.LogEvent("Inserting new Code Lines " + iL_Start + "(" + arrNewLines.Length + ")", false);
 
-							((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).InsertLines(frmX.CurrentTask.CurrentSelection.StartLine + 1, "");
-							((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).InsertLines(frmX.CurrentTask.CurrentSelection.StartLine + 2, sCode_New + Environment.NewLine);
+							((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).InsertLines(frmX.CurrentTask.CurrentSelection.StartLine, sCode_New);
 
 						}
 						if (closeWindow)
@@ -1000,7 +997,7 @@ namespace EvveTia
 					{
 						//Using the active document as whole content
 						sSelectedText = ZallaFen.NetOfficeHelpers.ActiveDocumentText(_settings);
-						selectedText = null;
+						selectedText.WholeStory();
 					}
 
 					if (!String.IsNullOrEmpty(sSelectedText))
@@ -1042,8 +1039,6 @@ namespace EvveTia
 							StreamingContext streamContext = new StreamingContext();
 							streamContext.Setting = _settings;
 							streamContext.CurrentSelection = selectedText;
-							// selectedText was set to null above when the whole document is used,
-							// so this line needs a non-empty selection.
 							streamContext.InitialSelectionText = selectedText.Text;
 
 							newTask.CurrentContext = streamContext;
@@ -1081,9 +1076,10 @@ namespace EvveTia
 								string sReplacedTextFully = sAIResult;
 								if (selectedText != null)
 								{
-									// selectedText is non-null here only when the selection itself
-									// was the input; in that case sInitialPrompt equals
-									// sSelectedText, so the Replace yields sAIResult.
+									// selectedText is the selection that was the input, or the whole
+									// story when nothing usable was selected; either way
+									// sInitialPrompt equals sSelectedText, so the Replace yields
+									// sAIResult.
 									sReplacedTextFully = sInitialPrompt.Replace(sSelectedText, sAIResult);
 									selectedText.Text = sReplacedTextFully;
 
@@ -1247,9 +1243,9 @@ namespace EvveTia
 					var newText = text.Substring(realMarker.Length, text.Length - realMarker.Length * 2);
 					textSelection.Text = newText;
 					textSelection.Font.Bold = 1;
-					// Only the three-asterisk pass gets a larger font; the markers are "***" and
-					// "**", so length > 2 means "***".
-					if (marker.Length > 2)
+					// Only the three-asterisk pass gets a larger font; the real markers are "***"
+					// and "**", so length > 2 means "***".
+					if (realMarker.Length > 2)
 					{
 						textSelection.Font.Size += 1;
 					}

@@ -19,13 +19,8 @@ using Microsoft.Win32;
 using ZallaFen;
 using ZallaFen.Encryption;
 using ZallaFen.VBE;
-using SDHelpers;
-using SDDBConnection;
-using SDScintillaHelper;
-using SDGlobalSettings;
 using SDImages;
 using BelmeTo;
-using SDTextControl;
 using EvveTia.Forms;
 
 namespace EvveTia
@@ -1365,7 +1360,7 @@ namespace EvveTia
 
         }
 
-        public void GetOpenAICompletitionTaskBackground(String sMessage, Object context, VBECodeSelection codeSelection, Boolean bUseCurrentContext = false, string sOverrideContext = "")
+        public OpenAIBackgroundTask GetOpenAICompletitionTaskBackground(String sMessage, Object context, VBECodeSelection codeSelection, Boolean bUseCurrentContext = false, string sOverrideContext = "")
         {
 
 
@@ -1430,6 +1425,7 @@ namespace EvveTia
                 this.lstOpenAIBackgroundTask.Add(newTask);
                 newTask.StartOpenAICompletitionTaskBackground(sMessage);
             }
+            return newTask;
         }
 
 		private void Client_OpenAIStreaming_Finished(object sender, OpenAIStreamingEventArgs e)

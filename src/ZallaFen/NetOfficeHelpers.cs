@@ -528,11 +528,10 @@ namespace ZallaFen
 
                         // Search for the End (can be Sub, Function, or Property)
                         int f = 0; // End Line
-                        // The scan starts at index Line, which is the line after the caret. An End
-                        // Sub, End Function or End Property exactly at the caret line is not seen,
-                        // and neither is an indented one, because the match is on the whole
-                        // untrimmed line.
-                        for (int i = _position.Line; i < lns.Length; i++)
+                        // The scan starts at the caret line (index Line - 1), so an End Sub, End
+                        // Function or End Property at the caret ends this procedure. An indented one
+                        // is not seen, because the match is on the whole untrimmed line.
+                        for (int i = _position.Line - 1; i < lns.Length; i++)
                         {
                             if (lns[i] == "End Sub" | lns[i] == "End Function" | lns[i] == "End Property")
                             {
@@ -543,10 +542,8 @@ namespace ZallaFen
 
                         // Search for Start based on Sub, Function, Property...
                         int s = 0; // Start Line
-                        // The upward scan starts at index Line, one past the caret line, so Line
-                        // must be lower than lns.Length or the first access throws and is logged.
-                        // Example: a module of 10 lines with the caret on line 10 fails here.
-                        for (int i = _position.Line; i >= 0; i -= 1)
+                        // The upward scan starts at the caret line (index Line - 1).
+                        for (int i = _position.Line - 1; i >= 0; i -= 1)
                         {
                             // Once a header has been found, every further step upward extends s
                             // over directly preceding lines that start with an apostrophe. The
@@ -586,12 +583,11 @@ namespace ZallaFen
                         if (s > 0 & f > 0 & s < f)
                         {
                             _return = new VBECodeSelection();
-                            // StartLine and EndLine are zero-based indexes into lns here, while
-                            // the overload that reads the active pane selection stores the 1-based
-                            // VBE line numbers.
-                            _return.StartLine = s;
+                            // StartLine and EndLine are the 1-based VBE line numbers, as the
+                            // overload that reads the active pane selection stores them.
+                            _return.StartLine = s + 1;
                             _return.StartColumn = 1;
-                            _return.EndLine = f;
+                            _return.EndLine = f + 1;
                             // The end column equals the length of the End line, for example 7 for
                             // "End Sub".
                             _return.EndColumn = lns[f].Length;
@@ -778,9 +774,8 @@ namespace ZallaFen
                 case MemberType.mt_PropertyLetter:
                 case MemberType.mt_PropertySetter:
                     // The offset 13 skips "Property " (9 characters) plus a four-character "Get ",
-                    // "Let " or "Set ". Anything after the name, such as the parameter list, is
-                    // kept.
-                    _return = _codeLine.Substring(_codeLine.IndexOf("Property ") + 13);
+                    // "Let " or "Set ". The name ends at the first "(", as for a Function.
+                    _return = _codeLine.Substring(_codeLine.IndexOf("Property ") + 13).Split('(')[0];
                     break;
                 case MemberType.mt_Function:
                     int ip = _codeLine.IndexOf("(");
@@ -797,9 +792,9 @@ namespace ZallaFen
                     }
                     break;
                 case MemberType.mt_Sub:
-                    // Everything after "Sub " is kept with the parentheses removed, so parameters
-                    // stay in the name. For example "Sub Foo(a)" yields "Fooa".
-                    _return = _codeLine.Substring(_codeLine.IndexOf("Sub ") + 4).Replace("(", "").Replace(")", "");
+                    // The name ends at the first "(", as for a Function. For example "Sub Foo(a)"
+                    // yields "Foo".
+                    _return = _codeLine.Substring(_codeLine.IndexOf("Sub ") + 4).Split('(')[0];
                     break;
                 default:
                     break;

@@ -28,9 +28,9 @@ namespace ZallaFen.VBE
                 // yields "None".
                 if (funcNameMatch.Groups[1].Value.Equals("function", StringComparison.OrdinalIgnoreCase))
                 {
-                    // This second pattern needs an explicit Public, Private or Friend before
-                    // Function. A bare "Function F() As Long" therefore gets "Unknown".
-                    returnTypeMatch = Regex.Match(vbaCode, @"(?:Public|Private|Friend)\s+Function\s+\w+\s*\((?:[^)]*)\)\s+As\s+(\w+)", RegexOptions.IgnoreCase);
+                    // The modifier is optional, as in the name pattern above, so a bare
+                    // "Function F() As Long" gets "Long" too.
+                    returnTypeMatch = Regex.Match(vbaCode, @"\b(?:Public|Private|Friend)?\s*Function\s+\w+\s*\((?:[^)]*)\)\s+As\s+(\w+)", RegexOptions.IgnoreCase);
                     if (returnTypeMatch.Success)
                     {
                         functionSignature.ReturnType = returnTypeMatch.Groups[1].Value;

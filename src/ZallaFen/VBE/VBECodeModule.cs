@@ -1,6 +1,5 @@
 using NetOffice;
 using NetOffice.WordApi;
-using ZallaFen.VBE.NetOfficeVBE;
 using System;
 using System.Collections.Generic;
 using Word = NetOffice.WordApi;
