@@ -541,14 +541,14 @@ namespace ZallaFen
                         }
 
                         // Search for Start based on Sub, Function, Property...
-                        int s = 0; // Start Line
+                        int s = -1; // Start Line (-1: none found yet, as a header may stand at index 0)
                         // The upward scan starts at the caret line (index Line - 1).
                         for (int i = _position.Line - 1; i >= 0; i -= 1)
                         {
                             // Once a header has been found, every further step upward extends s
                             // over directly preceding lines that start with an apostrophe. The
                             // first non-comment line stops the scan.
-                            if (s > 0)
+                            if (s >= 0)
                             {
                                 // A Start line was found. Now look for preceding comment lines
                                 if (!lns[i].StartsWith("'"))
@@ -577,10 +577,9 @@ namespace ZallaFen
                             }
                         }
 
-                        // s > 0 leaves out a procedure whose header is at index 0. s < f rejects
-                        // an End line that belongs to a procedure above the caret. Both cases
-                        // return null.
-                        if (s > 0 & f > 0 & s < f)
+                        // s < f rejects an End line that belongs to a procedure above the caret,
+                        // which returns null.
+                        if (s >= 0 & f > 0 & s < f)
                         {
                             _return = new VBECodeSelection();
                             // StartLine and EndLine are the 1-based VBE line numbers, as the

@@ -209,25 +209,7 @@ namespace ZallaFen.VBE
                     _accessibility = NetOfficeHelpers.GetCode_Accessibility(procLine);
                     _memberType = NetOfficeHelpers.GetCode_MemberType(procLine);
 
-                    // Maps the member type to the kind the VBIDE line queries expect. Function and
-                    // Sub share vbext_pk_Proc, and each property accessor needs its own kind. Any
-                    // other member type leaves _ProcKind unchanged.
-                    if (_memberType == MemberType.mt_Function || _memberType == MemberType.mt_Sub)
-                    {
-                        _ProcKind = vbext_ProcKind.vbext_pk_Proc;
-                    }
-                    else if (_memberType == MemberType.mt_PropertyGetter)
-                    {
-                        _ProcKind = vbext_ProcKind.vbext_pk_Get;
-                    }
-                    else if (_memberType == MemberType.mt_PropertyLetter)
-                    {
-                        _ProcKind = vbext_ProcKind.vbext_pk_Let;
-                    }
-                    else if (_memberType == MemberType.mt_PropertySetter)
-                    {
-                        _ProcKind = vbext_ProcKind.vbext_pk_Set;
-                    }
+                    SetProcKind();
 
 
 
@@ -252,10 +234,32 @@ namespace ZallaFen.VBE
             }
         }
 
+        private void SetProcKind()
+        {
+            // Maps the member type to the kind the VBIDE line queries expect. Function and
+            // Sub share vbext_pk_Proc, and each property accessor needs its own kind. Any
+            // other member type leaves _ProcKind unchanged.
+            if (_memberType == MemberType.mt_Function || _memberType == MemberType.mt_Sub)
+            {
+                _ProcKind = vbext_ProcKind.vbext_pk_Proc;
+            }
+            else if (_memberType == MemberType.mt_PropertyGetter)
+            {
+                _ProcKind = vbext_ProcKind.vbext_pk_Get;
+            }
+            else if (_memberType == MemberType.mt_PropertyLetter)
+            {
+                _ProcKind = vbext_ProcKind.vbext_pk_Let;
+            }
+            else if (_memberType == MemberType.mt_PropertySetter)
+            {
+                _ProcKind = vbext_ProcKind.vbext_pk_Set;
+            }
+        }
+
         /// <summary>
         /// Used by the constructor, where accessibility, member type and usually the start line
-        /// come from the caller. _ProcKind is not assigned on this path, so the VBIDE queries below
-        /// use the enum's default value.
+        /// come from the caller; _ProcKind follows the caller's member type.
         /// </summary>
         private void InitFromNonDefault()
         {
@@ -265,6 +269,8 @@ namespace ZallaFen.VBE
 
                 if (_exists)
                 {
+                    SetProcKind();
+
                     // A caller-supplied start line is kept. A VBIDE lookup only happens when it is
                     // still 0 after ProcExists.
                     if (StartLine == 0)
