@@ -32,7 +32,7 @@ namespace BelmeTo
         #endregion
 
         #region fields
-        private readonly string _baseUrl = "https://api.openai.com/";
+        private readonly string _baseUrl = Environment.GetEnvironmentVariable("OPENAI_BASE_URL") ?? "https://api.openai.com/";
         private readonly string _apiKey;
         private readonly string _organization;
 

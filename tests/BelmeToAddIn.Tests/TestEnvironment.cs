@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using EvveTia;
 using NetOffice.VBIDEApi.Enums;
@@ -34,6 +35,7 @@ namespace BelmeToAddIn.Tests
 		/// </summary>
 		public static NetOffice.WordApi.Application NewWord(string text = "", params string[] modulesNameThenCode)
 		{
+			PostToThisThread();
 			var word = new NetOffice.WordApi.Application();
 			var doc = word.Documents.Add();
 			doc.Content.Text = text;
@@ -50,6 +52,22 @@ namespace BelmeToAddIn.Tests
 				}
 			}
 			return word;
+		}
+
+		/// <summary>
+		/// Mono's WindowsFormsSynchronizationContext posts to one control made on the first thread
+		/// that used it; xunit runs each test on another thread, so that control is made anew on
+		/// this test's thread (in Word all runs on its one UI thread).
+		/// </summary>
+		private static void PostToThisThread()
+		{
+			FieldInfo field = typeof(WindowsFormsSynchronizationContext).GetField("invoke_control", BindingFlags.Static | BindingFlags.NonPublic);
+			if (field != null)
+			{
+				var control = new Control();
+				control.CreateControl();
+				field.SetValue(null, control);
+			}
 		}
 
 		/// <summary>

@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+namespace ZallaFen.Controls.IO
+{
+	/// <summary>
+	/// FlowLayoutPanel for message lists: double-buffered, so adding and resizing many bubbles
+	/// doesn't flicker.
+	/// </summary>
+	public class SDFlowLayoutPanel : FlowLayoutPanel
+	{
+		public SDFlowLayoutPanel()
+		{
+			this.DoubleBuffered = true;
+			this.SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace ZallaFen.FlatControls
+{
+	/// <summary>
+	/// Kind of value an SDFlatTextBox takes; None is free text.
+	/// </summary>
+	public enum enuTypeCodes
+	{
+		None
+	}
+}
