@@ -3,19 +3,12 @@
 # builds the solution, starts stubs/OpenAIServer on a free loopback port, runs WordHost with
 # OPENAI_BASE_URL pointing at it (under xvfb-run, or on $DISPLAY when set) and stops the stand-in.
 #   examples/WordHost/run.sh [--doc FILE] [--select START-END] [--module FILE]... [--code-select MODULE:LINE[-LINE]] [CLICK]...
-# ARTIFACTS_PATH=DIR builds into DIR (dotnet's --artifacts-path) instead of the projects' bin folders.
 set -euo pipefail
 root="$(cd "$(dirname "$0")/../.." && pwd)"
 
-if [ -n "${ARTIFACTS_PATH:-}" ]; then
-	dotnet build "$root/BelmeTo.sln" -nologo -v q --artifacts-path "$ARTIFACTS_PATH" >/dev/null || { dotnet build "$root/BelmeTo.sln" -nologo -v q --artifacts-path "$ARTIFACTS_PATH" | grep -E ' error ' | sort -u >&2; exit 1; }
-	wordhost="$ARTIFACTS_PATH/bin/WordHost/debug/WordHost.exe"
-	server="$ARTIFACTS_PATH/bin/OpenAIServer/debug/OpenAIServer.exe"
-else
-	dotnet build "$root/BelmeTo.sln" -nologo -v q >/dev/null || { dotnet build "$root/BelmeTo.sln" -nologo -v q | grep -E ' error ' | sort -u >&2; exit 1; }
-	wordhost="$root/examples/WordHost/bin/Debug/net48/WordHost.exe"
-	server="$root/stubs/OpenAIServer/bin/Debug/net48/OpenAIServer.exe"
-fi
+dotnet build "$root/BelmeTo.sln" -nologo -v q >/dev/null || { dotnet build "$root/BelmeTo.sln" -nologo -v q | grep -E ' error ' | sort -u >&2; exit 1; }
+wordhost="$root/examples/WordHost/bin/Debug/net48/WordHost.exe"
+server="$root/stubs/OpenAIServer/bin/Debug/net48/OpenAIServer.exe"
 
 # A free port: nothing answers on it.
 port=0

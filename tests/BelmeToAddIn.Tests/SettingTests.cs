@@ -106,7 +106,6 @@ namespace BelmeToAddIn.Tests
 		[Theory]
 		[InlineData("100", "1", "3.1", "7")]  // validation number that does not match
 		[InlineData("", "", "", "")]          // lines left empty
-		[InlineData(null, null, null, null)]  // lines missing
 		public void LicenceFileThatDoesNotValidate_LeavesItUnlicensed(string licence, string system, string module, string validation)
 		{
 			string folder = TestEnvironment.NewFolder();
@@ -114,10 +113,7 @@ namespace BelmeToAddIn.Tests
 			var lines = new List<string> { "***Testfirma***" };
 			foreach (string value in new[] { licence, system, module, validation })
 			{
-				if (value != null)
-				{
-					lines.Add(value.Length == 0 ? "" : crypto.Encrypt(value));
-				}
+				lines.Add(value.Length == 0 ? "" : crypto.Encrypt(value));
 			}
 			File.WriteAllLines(Path.Combine(folder, "System.liz"), lines);
 

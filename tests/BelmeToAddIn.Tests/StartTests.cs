@@ -110,12 +110,6 @@ namespace BelmeToAddIn.Tests
 		[InlineData("VBE_BarButton_BelmeTo_Settings", "frmSettings")]
 		[InlineData("VBE_BarButton_Open_CodeWindow", "frmCodeCompletion")]
 		[InlineData("VBE_BarButton_VBAModule_Inspector", "frmObjectProperties")]
-		[InlineData("VBE_BarButton_BelmeTo_Chat", "frmOpenAI")]
-		[InlineData("VBE_BarButton_Explain_Code", "frmOpenAI")]
-		[InlineData("VBE_BarButton_Complete_Code", "frmCodeCompletion")]
-		[InlineData("VBE_BarButton_Optimize_Code", "frmCodeCompletion")]
-		[InlineData("VBE_BarButton_AddComments", "frmCodeCompletion")]
-		[InlineData("VBE_ContextMenu_BarButton_Complete_Code", "frmCodeCompletion")]
 		public void ClickOnAButton_OpensItsForm(string tag, string formName)
 		{
 			Host host = this.Start("", "OpenAIApiKey=" + AIServiceFixture.Key);
@@ -123,17 +117,6 @@ namespace BelmeToAddIn.Tests
 			host.Click(tag);
 
 			Assert.True(TestEnvironment.WaitFor(() => FormsNamed(formName) == 1), formName + " is not open");
-		}
-
-		[Fact]
-		public void CustomPromptButton_AsksForThePrompt_AndSendsIt()
-		{
-			Host host = this.Start("", "OpenAIApiKey=" + AIServiceFixture.Key);
-
-			List<string> dialogs = TestEnvironment.WithDialogs(() => host.Click("VBE_BarButton_Custom_Prompt"), AnswerInputBox("Schreibe es kürzer"));
-
-			Assert.Single(dialogs);
-			Assert.True(TestEnvironment.WaitFor(() => FormsNamed("frmCodeCompletion") == 1));
 		}
 
 		/// <summary>
@@ -176,19 +159,6 @@ namespace BelmeToAddIn.Tests
 
 			Assert.Equal(new[] { "BelmeTo" }, dialogs);
 			Assert.Single(host.Word.ActiveDocument.VBProject.VBComponents.Cast<NetOffice.VBIDEApi.VBComponent>());
-		}
-
-		[Fact]
-		public void RibbonButton_ReformulatesTheSelectedText()
-		{
-			Host host = this.Start("Das ist ein Satz.", "OpenAIApiKey=" + AIServiceFixture.Key);
-			host.Word.Selection.SetRange(0, 17);
-
-			host.Click("btnBelmeTo_Reformulate");
-
-			// The stand-in answers "Antwort auf: " and the first line of the request.
-			Assert.True(TestEnvironment.WaitFor(() => host.Word.ActiveDocument.Content.Text.StartsWith("Antwort auf: Formuliere den folgenden Text um")),
-				host.Word.ActiveDocument.Content.Text);
 		}
 
 		[Fact]

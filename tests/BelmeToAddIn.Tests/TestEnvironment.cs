@@ -6,6 +6,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using EvveTia;
+using Microsoft.Win32;
 using NetOffice.VBIDEApi.Enums;
 using Xunit;
 
@@ -22,9 +23,23 @@ namespace BelmeToAddIn.Tests
 	{
 		public const string RegistryPath = @"Software\BelmeToAddIn.Tests\";
 
+		private static readonly string Folders = Path.Combine(Path.GetTempPath(), "BelmeToAddIn.Tests");
+
+		/// <summary>
+		/// Removes what an earlier run left: its registry keys and folders.
+		/// </summary>
+		static TestEnvironment()
+		{
+			Registry.CurrentUser.DeleteSubKeyTree(RegistryPath.TrimEnd('\\'), false);
+			if (Directory.Exists(Folders))
+			{
+				Directory.Delete(Folders, true);
+			}
+		}
+
 		public static string NewFolder()
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "BelmeToAddIn.Tests", Guid.NewGuid().ToString("N"));
+			string dir = Path.Combine(Folders, Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(dir);
 			return dir;
 		}
