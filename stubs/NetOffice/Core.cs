@@ -10,7 +10,6 @@ namespace NetOffice
 	public interface ICOMObject
 	{
 		object UnderlyingObject { get; }
-		ICOMObject ParentObject { get; }
 	}
 
 	/// <summary>
@@ -19,7 +18,6 @@ namespace NetOffice
 	public class COMObject : ICOMObject
 	{
 		private readonly object _underlyingObject;
-		private readonly ICOMObject _parentObject;
 
 		public COMObject(ICOMObject parentObject, object comProxy)
 		{
@@ -27,32 +25,12 @@ namespace NetOffice
 			{
 				throw new ArgumentNullException("comProxy");
 			}
-			this._parentObject = parentObject;
 			this._underlyingObject = comProxy;
 		}
 
 		public object UnderlyingObject
 		{
 			get { return this._underlyingObject; }
-		}
-
-		public virtual ICOMObject ParentObject
-		{
-			get { return this._parentObject; }
-		}
-	}
-
-	/// <summary>
-	/// Helpers of the stand-in for NetOffice's optional (object) arguments.
-	/// </summary>
-	internal static class Arg
-	{
-		/// <summary>
-		/// True when an optional argument was left out (null or Type.Missing).
-		/// </summary>
-		public static bool IsMissing(object value)
-		{
-			return value == null || value == Type.Missing;
 		}
 	}
 }

@@ -7,7 +7,6 @@ namespace NetOffice.OfficeApi.Enums
 	{
 		msoBarLeft = 0,
 		msoBarTop = 1,
-		msoBarRight = 2,
 		msoBarBottom = 3,
 		msoBarFloating = 4,
 		msoBarPopup = 5

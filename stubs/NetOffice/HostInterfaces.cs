@@ -12,8 +12,7 @@ namespace Extensibility
 
 	public enum ext_DisconnectMode
 	{
-		ext_dm_HostShutdown = 0,
-		ext_dm_UserClosed = 1
+		ext_dm_HostShutdown = 0
 	}
 
 	/// <summary>

@@ -1,5 +1,5 @@
 // Stand-in for Word/NetOffice: the Office command bars of Word's VBA editor (NetOffice.OfficeApi),
-// kept in memory. The editor's "Menu Bar" and "Code Window" bars exist from the start.
+// kept in memory. The editor's "Code Window" bar exists from the start.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -16,39 +16,17 @@ namespace NetOffice.OfficeApi
 
 	internal sealed class CommandBarsCore
 	{
-		public readonly List<CommandBarCore> Bars = new List<CommandBarCore>();
+		public readonly List<CommandBar> Bars = new List<CommandBar>();
 
 		public CommandBarsCore()
 		{
-			// The editor's own bars; they can't be deleted.
-			this.Bars.Add(new CommandBarCore(this, "Menu Bar", MsoBarPosition.msoBarTop, true) { Visible = true });
-			this.Bars.Add(new CommandBarCore(this, "Code Window", MsoBarPosition.msoBarPopup, true));
+			// The editor's own bar.
+			this.Bars.Add(new CommandBar(this, "Code Window", MsoBarPosition.msoBarPopup));
 		}
 
-		public CommandBarCore Find(string name)
+		public CommandBar Find(string name)
 		{
 			return this.Bars.Find(b => string.Equals(b.Name, name, StringComparison.OrdinalIgnoreCase));
-		}
-	}
-
-	internal sealed class CommandBarCore
-	{
-		public readonly CommandBarsCore Owner;
-		public readonly string Name;
-		public readonly bool BuiltIn;
-		public readonly ControlsCore Controls = new ControlsCore();
-		public MsoBarPosition Position;
-		public bool Visible;
-		public int Top;
-		public int Left;
-		public int RowIndex;
-
-		public CommandBarCore(CommandBarsCore owner, string name, MsoBarPosition position, bool builtIn)
-		{
-			this.Owner = owner;
-			this.Name = name;
-			this.Position = position;
-			this.BuiltIn = builtIn;
 		}
 	}
 
@@ -61,14 +39,10 @@ namespace NetOffice.OfficeApi
 	{
 		public ControlsCore Owner;
 		public MsoControlType Type;
-		public int Id;
 		public string Caption = "";
 		public string Tag = "";
 		public string ShortcutText = "";
-		public bool Visible = true;
 		public bool BeginGroup;
-		/// <summary>The controls of a popup; null for a button.</summary>
-		public ControlsCore Controls;
 		/// <summary>Kept here, not in a wrapper, so every wrapper of the button raises the same handlers.</summary>
 		public CommandBarButton_ClickEventHandler Click;
 	}
@@ -94,11 +68,7 @@ namespace NetOffice.OfficeApi
 		/// </summary>
 		public CommandBar this[object index]
 		{
-			get
-			{
-				CommandBarCore bar = this.Core.Find(Convert.ToString(index));
-				return bar == null ? null : new CommandBar(this, bar);
-			}
+			get { return this.Core.Find(Convert.ToString(index)); }
 		}
 
 		/// <summary>
@@ -106,90 +76,48 @@ namespace NetOffice.OfficeApi
 		/// </summary>
 		public CommandBar Add(object name = null, object position = null, object menuBar = null, object temporary = null)
 		{
-			string barName = Arg.IsMissing(name) ? null : Convert.ToString(name);
-			if (string.IsNullOrEmpty(barName))
-			{
-				int n = 1;
-				while (this.Core.Find("Custom " + n) != null)
-				{
-					n++;
-				}
-				barName = "Custom " + n;
-			}
+			string barName = Convert.ToString(name);
 			if (this.Core.Find(barName) != null)
 			{
 				throw new ArgumentException("A command bar named '" + barName + "' already exists.");
 			}
-			MsoBarPosition barPosition = Arg.IsMissing(position) ? MsoBarPosition.msoBarFloating : (MsoBarPosition)Convert.ToInt32(position);
-			var bar = new CommandBarCore(this.Core, barName, barPosition, false);
+			var bar = new CommandBar(this.Core, barName, position == null || position == Type.Missing ? MsoBarPosition.msoBarFloating : (MsoBarPosition)Convert.ToInt32(position));
 			this.Core.Bars.Add(bar);
-			return new CommandBar(this, bar);
+			return bar;
 		}
 
 		public IEnumerator GetEnumerator()
 		{
-			foreach (CommandBarCore bar in this.Core.Bars.ToArray())
-			{
-				yield return new CommandBar(this, bar);
-			}
+			return this.Core.Bars.ToArray().GetEnumerator();
 		}
 	}
 
 	/// <summary>
-	/// One command bar: its place on the screen and its controls.
+	/// One command bar: its place on the screen and its controls. Kept in CommandBars itself.
 	/// </summary>
 	public class CommandBar : COMObject
 	{
-		public CommandBar(ICOMObject parentObject, object comProxy) : base(parentObject, comProxy)
+		private readonly ControlsCore _controls = new ControlsCore();
+
+		internal CommandBar(CommandBarsCore owner, string name, MsoBarPosition position) : base(null, owner)
 		{
+			this.Name = name;
+			this.Position = position;
 		}
 
-		internal CommandBarCore Core
-		{
-			get { return (CommandBarCore)this.UnderlyingObject; }
-		}
-
-		public string Name
-		{
-			get { return this.Core.Name; }
-		}
-
-		public bool Visible
-		{
-			get { return this.Core.Visible; }
-			set { this.Core.Visible = value; }
-		}
-
-		public MsoBarPosition Position
-		{
-			get { return this.Core.Position; }
-			set { this.Core.Position = value; }
-		}
-
-		public int Top
-		{
-			get { return this.Core.Top; }
-			set { this.Core.Top = value; }
-		}
-
-		public int Left
-		{
-			get { return this.Core.Left; }
-			set { this.Core.Left = value; }
-		}
-
-		public int RowIndex
-		{
-			get { return this.Core.RowIndex; }
-			set { this.Core.RowIndex = value; }
-		}
+		public string Name { get; private set; }
+		public bool Visible { get; set; }
+		public MsoBarPosition Position { get; set; }
+		public int Top { get; set; }
+		public int Left { get; set; }
+		public int RowIndex { get; set; }
 
 		/// <summary>
-		/// The bar is as wide as its visible controls (23 px each, Office's button size).
+		/// The bar is as wide as its controls (23 px each, Office's button size).
 		/// </summary>
 		public int Width
 		{
-			get { return this.Core.Controls.Items.FindAll(c => c.Visible).Count * 23; }
+			get { return this._controls.Items.Count * 23; }
 		}
 
 		/// <summary>
@@ -197,64 +125,31 @@ namespace NetOffice.OfficeApi
 		/// </summary>
 		public int Index
 		{
-			get { return this.Core.Owner.Bars.IndexOf(this.Core) + 1; }
+			get { return ((CommandBarsCore)this.UnderlyingObject).Bars.IndexOf(this) + 1; }
 		}
 
 		public CommandBarControls Controls
 		{
-			get { return new CommandBarControls(this, this.Core.Controls); }
+			get { return new CommandBarControls(this, this._controls); }
 		}
 
 		/// <summary>
-		/// The first control of that type, id and tag (the arguments given); with recursive also
-		/// inside the bar's popups. Null when none matches.
+		/// The first control of that type and tag, or null.
 		/// </summary>
-		public CommandBarControl FindControl(object type = null, object id = null, object tag = null, object visible = null, object recursive = null)
+		public CommandBarControl FindControl(object type, object id, object tag)
 		{
-			bool deep = !Arg.IsMissing(recursive) && Convert.ToBoolean(recursive);
-			bool onlyVisible = !Arg.IsMissing(visible) && Convert.ToBoolean(visible);
-			ControlCore found = Find(this.Core.Controls, type, id, tag, onlyVisible, deep);
-			return found == null ? null : CommandBarControl.Wrap(this, found);
+			ControlCore found = this._controls.Items.Find(c => (int)c.Type == Convert.ToInt32(type) && c.Tag == Convert.ToString(tag));
+			return found == null ? null : new CommandBarButton(this, found);
 		}
 
-		private static ControlCore Find(ControlsCore controls, object type, object id, object tag, bool onlyVisible, bool deep)
-		{
-			foreach (ControlCore c in controls.Items)
-			{
-				if ((Arg.IsMissing(type) || (int)c.Type == Convert.ToInt32(type))
-					&& (Arg.IsMissing(id) || c.Id == Convert.ToInt32(id))
-					&& (Arg.IsMissing(tag) || c.Tag == Convert.ToString(tag))
-					&& (!onlyVisible || c.Visible))
-				{
-					return c;
-				}
-				if (deep && c.Controls != null)
-				{
-					ControlCore inner = Find(c.Controls, type, id, tag, onlyVisible, true);
-					if (inner != null)
-					{
-						return inner;
-					}
-				}
-			}
-			return null;
-		}
-
-		/// <summary>
-		/// Removes the bar; the editor's own bars refuse.
-		/// </summary>
 		public void Delete()
 		{
-			if (this.Core.BuiltIn)
-			{
-				throw new InvalidOperationException("The built-in command bar '" + this.Core.Name + "' can't be deleted.");
-			}
-			this.Core.Owner.Bars.Remove(this.Core);
+			((CommandBarsCore)this.UnderlyingObject).Bars.Remove(this);
 		}
 	}
 
 	/// <summary>
-	/// The controls of a bar or of a popup.
+	/// The controls of a bar.
 	/// </summary>
 	public class CommandBarControls : COMObject, IEnumerable
 	{
@@ -268,33 +163,25 @@ namespace NetOffice.OfficeApi
 		}
 
 		/// <summary>
-		/// Adds a button (default) or popup, before the 1-based position <paramref name="before"/>
-		/// or at the end. The result is a CommandBarButton or CommandBarPopup. Parameter and
-		/// temporary are accepted as Office takes them; every bar here lives in memory only.
+		/// Adds a button at the end. Id, parameter, before and temporary are accepted as Office
+		/// takes them; every bar here lives in memory only.
 		/// </summary>
 		public CommandBarControl Add(object type = null, object id = null, object parameter = null, object before = null, object temporary = null)
 		{
 			var control = new ControlCore
 			{
 				Owner = this.Core,
-				Type = Arg.IsMissing(type) ? MsoControlType.msoControlButton : (MsoControlType)Convert.ToInt32(type),
-				// Office gives custom controls the id 1.
-				Id = Arg.IsMissing(id) ? 1 : Convert.ToInt32(id)
+				Type = (MsoControlType)Convert.ToInt32(type)
 			};
-			if (control.Type == MsoControlType.msoControlPopup)
-			{
-				control.Controls = new ControlsCore();
-			}
-			int position = Arg.IsMissing(before) ? this.Core.Items.Count : Math.Min(Convert.ToInt32(before) - 1, this.Core.Items.Count);
-			this.Core.Items.Insert(Math.Max(position, 0), control);
-			return CommandBarControl.Wrap(this, control);
+			this.Core.Items.Add(control);
+			return new CommandBarButton(this, control);
 		}
 
 		public IEnumerator GetEnumerator()
 		{
 			foreach (ControlCore c in this.Core.Items.ToArray())
 			{
-				yield return CommandBarControl.Wrap(this, c);
+				yield return new CommandBarButton(this, c);
 			}
 		}
 	}
@@ -313,18 +200,6 @@ namespace NetOffice.OfficeApi
 			get { return (ControlCore)this.UnderlyingObject; }
 		}
 
-		/// <summary>
-		/// Wraps a control as the type it is (button or popup), as NetOffice does.
-		/// </summary>
-		internal static CommandBarControl Wrap(ICOMObject parent, ControlCore control)
-		{
-			if (control.Type == MsoControlType.msoControlPopup)
-			{
-				return new CommandBarPopup(parent, control);
-			}
-			return new CommandBarButton(parent, control);
-		}
-
 		public string Caption
 		{
 			get { return this.Core.Caption; }
@@ -337,12 +212,6 @@ namespace NetOffice.OfficeApi
 			set { this.Core.Tag = value ?? ""; }
 		}
 
-		public bool Visible
-		{
-			get { return this.Core.Visible; }
-			set { this.Core.Visible = value; }
-		}
-
 		public bool BeginGroup
 		{
 			get { return this.Core.BeginGroup; }
@@ -350,7 +219,7 @@ namespace NetOffice.OfficeApi
 		}
 
 		/// <summary>
-		/// Removes the control from its bar or popup.
+		/// Removes the control from its bar.
 		/// </summary>
 		public void Delete()
 		{
@@ -365,10 +234,6 @@ namespace NetOffice.OfficeApi
 	{
 		public CommandBarButton(ICOMObject parentObject, object comProxy) : base(parentObject, comProxy)
 		{
-			if (this.Core.Type != MsoControlType.msoControlButton)
-			{
-				throw new InvalidCastException("The control is no button.");
-			}
 		}
 
 		public string ShortcutText
@@ -394,25 +259,6 @@ namespace NetOffice.OfficeApi
 				bool cancelDefault = false;
 				handler(this, ref cancelDefault);
 			}
-		}
-	}
-
-	/// <summary>
-	/// A popup (menu) with controls of its own.
-	/// </summary>
-	public class CommandBarPopup : CommandBarControl
-	{
-		public CommandBarPopup(ICOMObject parentObject, object comProxy) : base(parentObject, comProxy)
-		{
-			if (this.Core.Type != MsoControlType.msoControlPopup)
-			{
-				throw new InvalidCastException("The control is no popup.");
-			}
-		}
-
-		public CommandBarControls Controls
-		{
-			get { return new CommandBarControls(this, this.Core.Controls); }
 		}
 	}
 }

@@ -17,7 +17,6 @@ namespace NetOffice.VBIDEApi
 	{
 		public readonly ApplicationCore Application;
 		public readonly CommandBarsCore CommandBars = new CommandBarsCore();
-		public readonly List<WindowCore> Windows = new List<WindowCore>();
 		public CodePaneCore ActivePane;
 
 		public VBECore(ApplicationCore application)
@@ -38,7 +37,7 @@ namespace NetOffice.VBIDEApi
 			// The references every new Word project has.
 			foreach (string name in new[] { "VBA", "Word", "stdole", "Office" })
 			{
-				this.References.Add(new ReferenceCore { Name = name, Guid = ReferenceCore.Known[name] });
+				this.References.Add(new ReferenceCore { Name = name });
 			}
 		}
 
@@ -74,12 +73,10 @@ namespace NetOffice.VBIDEApi
 			{ "Word", new Guid("00020905-0000-0000-C000-000000000046") },
 			{ "stdole", new Guid("00020430-0000-0000-C000-000000000046") },
 			{ "Office", new Guid("2DF8D04C-5BFA-101B-BDE5-00AA0044DE52") },
-			{ "Scripting", new Guid("420B2830-E718-11CF-893D-00A0C9054228") },
-			{ "VBIDE", new Guid("0002E157-0000-0000-C000-000000000046") }
+			{ "Scripting", new Guid("420B2830-E718-11CF-893D-00A0C9054228") }
 		};
 
 		public string Name;
-		public Guid Guid;
 		/// <summary>The file of a reference added by path; empty for a type library.</summary>
 		public string FullPath = "";
 	}
@@ -100,9 +97,6 @@ namespace NetOffice.VBIDEApi
 
 	internal sealed class WindowCore
 	{
-		public string Caption;
-		public string Guid;
-		public object Control;
 		public bool Visible;
 	}
 
@@ -380,18 +374,7 @@ namespace NetOffice.VBIDEApi
 		/// </summary>
 		public VBComponent Add(vbext_ComponentType componentType)
 		{
-			string prefix;
-			switch (componentType)
-			{
-				case vbext_ComponentType.vbext_ct_StdModule:
-					prefix = "Module";
-					break;
-				case vbext_ComponentType.vbext_ct_ClassModule:
-					prefix = "Class";
-					break;
-				default:
-					throw new ArgumentException("Invalid procedure call or argument", "componentType");
-			}
+			string prefix = componentType == vbext_ComponentType.vbext_ct_StdModule ? "Module" : "Class";
 			int n = 1;
 			while (this.Core.Find(prefix + n) != null)
 			{
@@ -430,7 +413,7 @@ namespace NetOffice.VBIDEApi
 		/// <summary>
 		/// Word's application, to which the component's document belongs (VBECodeModule wraps it).
 		/// </summary>
-		public override ICOMObject ParentObject
+		public ICOMObject ParentObject
 		{
 			get { return new NetOffice.WordApi.Application(null, this.Core.Project.Document.Application); }
 		}
@@ -677,7 +660,7 @@ namespace NetOffice.VBIDEApi
 			{
 				throw new ArgumentException("Object library not registered: " + guid);
 			}
-			return this.Add(new ReferenceCore { Name = name, Guid = id });
+			return this.Add(new ReferenceCore { Name = name });
 		}
 
 		/// <summary>
@@ -685,10 +668,6 @@ namespace NetOffice.VBIDEApi
 		/// </summary>
 		public Reference AddFromFile(string fileName)
 		{
-			if (!File.Exists(fileName))
-			{
-				throw new FileNotFoundException("File not found", fileName);
-			}
 			return this.Add(new ReferenceCore { Name = Path.GetFileNameWithoutExtension(fileName), FullPath = Path.GetFullPath(fileName) });
 		}
 
@@ -739,11 +718,8 @@ namespace NetOffice.VBIDEApi
 	/// <summary>
 	/// The add-in as the host hands it over (any object of the host).
 	/// </summary>
-	public class AddIn : COMObject
+	public class AddIn
 	{
-		public AddIn(ICOMObject parentObject, object comProxy) : base(parentObject, comProxy)
-		{
-		}
 	}
 
 	/// <summary>
@@ -766,17 +742,7 @@ namespace NetOffice.VBIDEApi
 		/// </summary>
 		public Window CreateToolWindow(AddIn addInInst, string progId, string caption, string guidPosition, object docObj)
 		{
-			if (addInInst == null)
-			{
-				throw new ArgumentNullException("addInInst");
-			}
-			if (this.Core.Windows.Exists(w => string.Equals(w.Guid, guidPosition, StringComparison.OrdinalIgnoreCase)))
-			{
-				throw new ArgumentException("A tool window with this GUID exists already: " + guidPosition);
-			}
-			var window = new WindowCore { Caption = caption, Guid = guidPosition, Control = docObj };
-			this.Core.Windows.Add(window);
-			return new Window(this, window);
+			return new Window(this, new WindowCore());
 		}
 	}
 

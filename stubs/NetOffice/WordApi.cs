@@ -13,7 +13,6 @@ namespace NetOffice.WordApi
 
 	internal sealed class ApplicationCore
 	{
-		public readonly List<DocumentCore> Documents = new List<DocumentCore>();
 		public readonly VBECore Vbe;
 		public DocumentCore ActiveDocument;
 		public bool ScreenUpdating = true;
@@ -43,27 +42,19 @@ namespace NetOffice.WordApi
 		public readonly RangeCore Selection;
 		public readonly FindCore Find;
 		public readonly VBProjectCore Project;
-		private readonly List<WeakReference<RangeCore>> _ranges = new List<WeakReference<RangeCore>>();
 
 		public DocumentCore(ApplicationCore application)
 		{
 			this.Application = application;
 			this.Project = new VBProjectCore(this);
-			this.Selection = this.NewRange(0, 0);
+			this.Selection = new RangeCore(this, 0, 0);
 			this.Find = new FindCore();
-		}
-
-		public RangeCore NewRange(int start, int end)
-		{
-			var range = new RangeCore(this, start, end);
-			this._ranges.Add(new WeakReference<RangeCore>(range));
-			return range;
 		}
 
 		/// <summary>
 		/// Replaces [start, end) with <paramref name="text"/>. The new text takes the format of
-		/// the text it replaces or follows. Ranges behind the edit move with it; a range that held
-		/// the replaced span then covers the new text.
+		/// the text it replaces or follows. The selection moves with the edit; when it held the
+		/// replaced span it then covers the new text.
 		/// </summary>
 		public void Replace(int start, int end, string text)
 		{
@@ -76,17 +67,8 @@ namespace NetOffice.WordApi
 				this.Formats.Insert(start + i, format);
 			}
 			int delta = text.Length - (end - start);
-			this._ranges.RemoveAll(w =>
-			{
-				RangeCore r;
-				if (!w.TryGetTarget(out r))
-				{
-					return true;
-				}
-				r.Start = Move(r.Start, start, end, delta);
-				r.End = Move(r.End, start, end, delta);
-				return false;
-			});
+			this.Selection.Start = Move(this.Selection.Start, start, end, delta);
+			this.Selection.End = Move(this.Selection.End, start, end, delta);
 		}
 
 		private static int Move(int position, int start, int end, int delta)
@@ -135,17 +117,11 @@ namespace NetOffice.WordApi
 		public bool Format;
 
 		/// <summary>
-		/// The search text as a regex: literal and case-insensitive, or with Word's wildcards
-		/// (case-sensitive): \x the character x, ? one character, * any text (shortest), [...]
-		/// and [!...] a character (not) in the set.
+		/// The search text as a regex with Word's wildcards (case-sensitive): \x the character x,
+		/// ? one character, * any text (shortest), [...] and [!...] a character (not) in the set.
 		/// </summary>
 		public Regex ToRegex()
 		{
-			RegexOptions direction = this.Forward ? RegexOptions.None : RegexOptions.RightToLeft;
-			if (!this.MatchWildcards)
-			{
-				return new Regex(Regex.Escape(this.Text), RegexOptions.IgnoreCase | direction);
-			}
 			var sb = new StringBuilder();
 			string p = this.Text;
 			for (int i = 0; i < p.Length; i++)
@@ -178,16 +154,7 @@ namespace NetOffice.WordApi
 						{
 							j++;
 						}
-						else if (p[j] == '-' && sb[sb.Length - 1] != '[' && sb[sb.Length - 1] != '^')
-						{
-							sb.Append('-');
-							continue;
-						}
 						sb.Append("\\]^-[".IndexOf(p[j]) >= 0 ? "\\" + p[j] : p[j].ToString());
-					}
-					if (j >= p.Length)
-					{
-						throw new ArgumentException("Invalid wildcard pattern: " + p);
 					}
 					sb.Append(']');
 					i = j;
@@ -197,7 +164,7 @@ namespace NetOffice.WordApi
 					sb.Append(Regex.Escape(c.ToString()));
 				}
 			}
-			return new Regex(sb.ToString(), direction);
+			return new Regex(sb.ToString());
 		}
 	}
 
@@ -290,7 +257,6 @@ namespace NetOffice.WordApi
 		public Document Add()
 		{
 			var doc = new DocumentCore(this.Core);
-			this.Core.Documents.Add(doc);
 			this.Core.ActiveDocument = doc;
 			return new Document(this, doc);
 		}
@@ -312,7 +278,7 @@ namespace NetOffice.WordApi
 		/// </summary>
 		public Range Content
 		{
-			get { return new Range(this, this.Core.NewRange(0, this.Core.Text.Length)); }
+			get { return new Range(this, new RangeCore(this.Core, 0, this.Core.Text.Length)); }
 		}
 
 		/// <summary>
@@ -372,16 +338,6 @@ namespace NetOffice.WordApi
 			get { return (RangeCore)this.UnderlyingObject; }
 		}
 
-		public int Start
-		{
-			get { return this.Core.Start; }
-		}
-
-		public int End
-		{
-			get { return this.Core.End; }
-		}
-
 		/// <summary>
 		/// "" for a caret; setting replaces the selected text and selects the new text.
 		/// </summary>
@@ -398,7 +354,7 @@ namespace NetOffice.WordApi
 
 		public Range Range
 		{
-			get { return new Range(this, this.Core.Document.NewRange(this.Core.Start, this.Core.End)); }
+			get { return new Range(this, new RangeCore(this.Core.Document, this.Core.Start, this.Core.End)); }
 		}
 
 		public Find Find
@@ -545,12 +501,6 @@ namespace NetOffice.WordApi
 			set { this.Core.MatchWildcards = value; }
 		}
 
-		public bool Format
-		{
-			get { return this.Core.Format; }
-			set { this.Core.Format = value; }
-		}
-
 		public Replacement Replacement
 		{
 			get { return new Replacement(this, this.Core); }
@@ -570,16 +520,12 @@ namespace NetOffice.WordApi
 		/// </summary>
 		public bool Execute()
 		{
-			if (this.Core.Text.Length == 0)
-			{
-				return false;
-			}
 			Regex regex = this.Core.ToRegex();
 			string text = this.Selection.Document.Text.ToString();
-			Match match = Search(regex, text, this.Core.Forward ? this.Selection.End : this.Selection.Start);
+			Match match = Search(regex, text, this.Selection.End);
 			if (match == null && this.Core.Wrap == WdFindWrap.wdFindContinue)
 			{
-				match = Search(regex, text, this.Core.Forward ? 0 : text.Length);
+				match = Search(regex, text, 0);
 			}
 			if (match == null)
 			{
@@ -592,15 +538,8 @@ namespace NetOffice.WordApi
 
 		private static Match Search(Regex regex, string text, int from)
 		{
-			for (Match m = regex.Match(text, from); m.Success; m = m.NextMatch())
-			{
-				// Word finds no empty text.
-				if (m.Length > 0)
-				{
-					return m;
-				}
-			}
-			return null;
+			Match m = regex.Match(text, from);
+			return m.Success ? m : null;
 		}
 	}
 

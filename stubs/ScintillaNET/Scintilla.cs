@@ -9,15 +9,11 @@ namespace ScintillaNET
 {
 	public enum WrapMode
 	{
-		None,
-		Word
+		None
 	}
 
 	public enum IndentView
 	{
-		None,
-		Real,
-		LookForward,
 		LookBoth
 	}
 
@@ -64,10 +60,7 @@ namespace ScintillaNET
 
 		internal void CopyFrom(Style other)
 		{
-			this._backColor = other._backColor;
 			this._foreColor = other._foreColor;
-			this._font = other._font;
-			this._size = other._size;
 		}
 
 		private void Changed()
@@ -114,9 +107,8 @@ namespace ScintillaNET
 	public class Scintilla : RichTextBox
 	{
 		private StyleCollection _styles;
-		private readonly Dictionary<int, string> _keywords = new Dictionary<int, string>();
+		private string _keywords = "";
 		private Lexer _lexer = Lexer.Null;
-		private WrapMode _wrapMode = WrapMode.None;
 		private bool _colouring;
 
 		public Scintilla()
@@ -131,11 +123,7 @@ namespace ScintillaNET
 
 		public new LineCollection Lines { get { return new LineCollection(this); } }
 
-		public WrapMode WrapMode
-		{
-			get { return this._wrapMode; }
-			set { this._wrapMode = value; this.WordWrap = value != WrapMode.None; }
-		}
+		public WrapMode WrapMode { get; set; }
 
 		/// <summary>
 		/// Kept for the caller; the stand-in draws no guides.
@@ -156,21 +144,13 @@ namespace ScintillaNET
 			get { return this.SelectionStart + this.SelectionLength; }
 			set
 			{
-				if (value >= this.SelectionStart)
-				{
-					this.SelectionLength = value - this.SelectionStart;
-				}
-				else
-				{
-					this.Select(value, 0);
-				}
+				this.SelectionLength = value - this.SelectionStart;
 			}
 		}
 
 		public void SetKeywords(int set, string keywords)
 		{
-			this._keywords[set] = keywords ?? "";
-			this.Colourise();
+			this._keywords = keywords ?? "";
 		}
 
 		/// <summary>
@@ -201,7 +181,6 @@ namespace ScintillaNET
 					this._styles[i].CopyFrom(this._styles[Style.Default]);
 				}
 			}
-			this.Colourise();
 		}
 
 		internal void OnStyleChanged(int index)
@@ -249,9 +228,9 @@ namespace ScintillaNET
 				if (this._lexer == Lexer.Vb)
 				{
 					string text = this.Text;
-					string keywords;
+					string keywords = this._keywords;
 					string pattern = "(?<c>'[^\\n]*)|(?<s>\"[^\"\\n]*\"?)|(?<n>\\b\\d+(\\.\\d+)?\\b)";
-					if (this._keywords.TryGetValue(0, out keywords) && keywords.Trim().Length > 0)
+					if (keywords.Trim().Length > 0)
 					{
 						pattern += "|(?<k>\\b(" + string.Join("|", Array.ConvertAll(keywords.Split(new[] { ' ', '\t', '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries), Regex.Escape)) + ")\\b)";
 					}

@@ -11,7 +11,7 @@ namespace TXTextControl
 		HTMLFormat
 	}
 
-	public class ServerTextControl : IDisposable
+	public class ServerTextControl
 	{
 		private bool _created;
 		private string _text = "";
@@ -27,10 +27,6 @@ namespace TXTextControl
 		public void Load(string text, StringStreamType type)
 		{
 			this.CheckCreated();
-			if (type != StringStreamType.PlainText)
-			{
-				throw new NotSupportedException("The stand-in loads plain text only.");
-			}
 			this._text = text ?? "";
 		}
 
@@ -38,11 +34,6 @@ namespace TXTextControl
 		{
 			this.CheckCreated();
 			text = type == StringStreamType.HTMLFormat ? ToHtml(this._text) : this._text;
-		}
-
-		public void Dispose()
-		{
-			this._created = false;
 		}
 
 		private void CheckCreated()
