@@ -8,8 +8,7 @@ namespace BelmeTo
 {
 	/// <summary>
 	/// One request of a code or text job to the AI text service, run in the background so the
-	/// host stays usable. Its events come on a worker thread; the handlers marshal to the UI
-	/// themselves.
+	/// host stays usable. Its events come on a worker thread.
 	/// </summary>
 	public class OpenAIBackgroundTask
 	{
@@ -24,7 +23,7 @@ namespace BelmeTo
 		/// </summary>
 		public event EventHandler<OpenAIBackgroundStreamTaskEventArgs> OpenAIBackgroundTaskChunk_Recieved;
 		/// <summary>
-		/// Raised once a streamed answer is complete; Answer is set by then.
+		/// Raised once a streamed answer is complete.
 		/// </summary>
 		public event EventHandler<OpenAIBackgroundStreamTaskEventArgs> OpenAIBackgroundTaskStreaming_Finished;
 		#endregion
@@ -204,9 +203,6 @@ namespace BelmeTo
 
 		private void Client_OpenAIStreaming_Finished(object sender, OpenAIStreamingEventArgs e)
 		{
-			List<string> answers = e.Processor.Answers;
-			this.AlternativeAnswers = answers.Count > 1 ? answers.GetRange(1, answers.Count - 1) : null;
-			this.Answer = answers[0];
 			this.OpenAIBackgroundTaskStreaming_Finished?.Invoke(this, new OpenAIBackgroundStreamTaskEventArgs(e.Processor));
 		}
 		#endregion

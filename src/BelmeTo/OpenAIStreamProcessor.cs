@@ -130,10 +130,6 @@ namespace BelmeTo
 				_done = true;
 				return;
 			}
-			if (data.Length == 0)
-			{
-				return;
-			}
 
 			if (_isChat)
 			{

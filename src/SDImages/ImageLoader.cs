@@ -12,39 +12,9 @@ namespace SDImages
 		// The highest index any caller asks for (the forms' icon).
 		private const int _highestIndex = 133;
 
-		private static readonly object _lock = new object();
-		private static ImageList _imageList16;
-		private static ImageList _imageList32;
+		public static ImageList GetImageList16 { get; } = CreateImageList(16);
 
-		public static ImageList GetImageList16
-		{
-			get
-			{
-				lock (_lock)
-				{
-					if (_imageList16 == null)
-					{
-						_imageList16 = CreateImageList(16);
-					}
-					return _imageList16;
-				}
-			}
-		}
-
-		public static ImageList GetImageList32
-		{
-			get
-			{
-				lock (_lock)
-				{
-					if (_imageList32 == null)
-					{
-						_imageList32 = CreateImageList(32);
-					}
-					return _imageList32;
-				}
-			}
-		}
+		public static ImageList GetImageList32 { get; } = CreateImageList(32);
 
 		/// <summary>
 		/// The image at the index, or null if the list has no such entry.

@@ -26,9 +26,7 @@ namespace ZallaFen
 
 		#region Class: Members
 
-		private string _baseName = "";
 		private string _dialogTitle = "";
-		private enuMessageLevel _errorMessagesLevel = enuMessageLevel.Message;
 
 		#endregion
 
@@ -40,7 +38,7 @@ namespace ZallaFen
 
 		public ExHandler(string baseName)
 		{
-			this._baseName = baseName ?? "";
+			this.BaseName = baseName;
 		}
 
 		#endregion
@@ -50,17 +48,7 @@ namespace ZallaFen
 		/// <summary>
 		/// Name of the program part the handler reports for.
 		/// </summary>
-		public string BaseName
-		{
-			get
-			{
-				return this._baseName;
-			}
-			set
-			{
-				this._baseName = value ?? "";
-			}
-		}
+		public string BaseName { get; set; } = "";
 
 		/// <summary>
 		/// Title of the error dialog; BaseName while none is set.
@@ -69,7 +57,7 @@ namespace ZallaFen
 		{
 			get
 			{
-				return string.IsNullOrEmpty(this._dialogTitle) ? this._baseName : this._dialogTitle;
+				return string.IsNullOrEmpty(this._dialogTitle) ? this.BaseName : this._dialogTitle;
 			}
 			set
 			{
@@ -77,17 +65,7 @@ namespace ZallaFen
 			}
 		}
 
-		public enuMessageLevel ErrorMessagesLevel
-		{
-			get
-			{
-				return this._errorMessagesLevel;
-			}
-			set
-			{
-				this._errorMessagesLevel = value;
-			}
-		}
+		public enuMessageLevel ErrorMessagesLevel { get; set; } = enuMessageLevel.Message;
 
 		#endregion
 
@@ -98,7 +76,7 @@ namespace ZallaFen
 		/// </summary>
 		public void ShowException(Exception ex)
 		{
-			MessageBox.Show(ExHandlerFunctions.ExMessage(ex, this._errorMessagesLevel), this.DialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+			MessageBox.Show(ExHandlerFunctions.ExMessage(ex, this.ErrorMessagesLevel), this.DialogTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
 		}
 
 		#endregion

@@ -47,14 +47,6 @@ namespace ZallaFen
 
 		#endregion
 
-		#region Class: Constructors
-
-		public IniFileHandler()
-		{
-		}
-
-		#endregion
-
 		#region Class: Properties
 
 		/// <summary>
@@ -227,15 +219,7 @@ namespace ZallaFen
 				}
 			}
 
-			try
-			{
-				encoding = Encoding.GetEncoding(1252);
-			}
-			catch (Exception)
-			{
-				// Latin-1 where code page 1252 is not installed; it differs only in 0x80-0x9F.
-				encoding = Encoding.GetEncoding(28591);
-			}
+			encoding = Encoding.GetEncoding(1252);
 			return encoding.GetString(abData);
 		}
 

@@ -8,10 +8,6 @@ namespace ZallaFen
 	/// </summary>
 	public class LizenzDatei
 	{
-		public LizenzDatei()
-		{
-		}
-
 		/// <summary>
 		/// Line <paramref name="lineNumber"/> (1-based) of the file. A line the file does not have
 		/// throws, so a shortened file cannot pass the licence check with empty values.

@@ -11,18 +11,11 @@ namespace ZallaFen
 	public class ParamString
 	{
 
-		#region Class: Members
-
-		private readonly string _value;
-		private string _paramDelimiter = "|";
-
-		#endregion
-
 		#region Class: Constructors
 
 		public ParamString(string value)
 		{
-			this._value = value ?? "";
+			this.String = value ?? "";
 		}
 
 		#endregion
@@ -32,28 +25,12 @@ namespace ZallaFen
 		/// <summary>
 		/// Separator between the pairs.
 		/// </summary>
-		public string ParamDelimiter
-		{
-			get
-			{
-				return this._paramDelimiter;
-			}
-			set
-			{
-				this._paramDelimiter = string.IsNullOrEmpty(value) ? "|" : value;
-			}
-		}
+		public string ParamDelimiter { get; set; } = "|";
 
 		/// <summary>
 		/// The whole text as given.
 		/// </summary>
-		public string String
-		{
-			get
-			{
-				return this._value;
-			}
-		}
+		public string String { get; }
 
 		#endregion
 
@@ -77,7 +54,7 @@ namespace ZallaFen
 		{
 			Dictionary<string, string> dicValues = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 			string sKey = null;
-			foreach (string sPart in this._value.Split(new string[] { this._paramDelimiter }, StringSplitOptions.None))
+			foreach (string sPart in this.String.Split(new string[] { this.ParamDelimiter }, StringSplitOptions.None))
 			{
 				int iEquals = sPart.IndexOf('=');
 				if (iEquals > 0 && IsKey(sPart.Substring(0, iEquals)))
@@ -92,7 +69,7 @@ namespace ZallaFen
 				{
 					// A value may hold the delimiter itself (code or a markdown table with "|"):
 					// a part that does not start with "name=" belongs to the value before it.
-					dicValues[sKey] = dicValues[sKey] + this._paramDelimiter + sPart;
+					dicValues[sKey] = dicValues[sKey] + this.ParamDelimiter + sPart;
 				}
 			}
 

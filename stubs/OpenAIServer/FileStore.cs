@@ -34,14 +34,6 @@ namespace OpenAIServer
 			}
 		}
 
-		public StoredFile Find(string id)
-		{
-			lock (_files)
-			{
-				return _files.Find(f => f.Id == id);
-			}
-		}
-
 		public StoredFile Add(string fileName, string purpose, byte[] content)
 		{
 			StoredFile file = new StoredFile

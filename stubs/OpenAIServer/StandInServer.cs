@@ -317,10 +317,6 @@ namespace OpenAIServer
 				}
 				WriteJson(response, 200, _files.Add(fileName, purpose, content).ToJson());
 			}
-			else if (id != null && request.HttpMethod == "GET" && _files.Find(id) != null)
-			{
-				WriteJson(response, 200, _files.Find(id).ToJson());
-			}
 			else if (id != null && request.HttpMethod == "DELETE" && _files.Delete(id))
 			{
 				WriteJson(response, 200, new { id = id, @object = "file", deleted = true });

@@ -26,14 +26,6 @@ namespace ZallaFen.Encryption
 
 		#endregion
 
-		#region Class: Constructors
-
-		public SDEncryption()
-		{
-		}
-
-		#endregion
-
 		#region Class: Methods
 
 		/// <summary>

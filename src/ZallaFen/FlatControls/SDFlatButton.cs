@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using ZallaFen.Controls.IO;
 
@@ -74,25 +73,7 @@ namespace ZallaFen.FlatControls
 			{
 				return;
 			}
-			Graphics g = pevent.Graphics;
-			g.SmoothingMode = SmoothingMode.AntiAlias;
-			Rectangle rect = new Rectangle(0, 0, this.Width - 1, this.Height - 1);
-			Color outside = this.Parent != null ? this.Parent.BackColor : SystemColors.Control;
-			using (GraphicsPath path = RoundedPath.Create(rect, this._borderRadius))
-			using (Region corners = new Region(this.ClientRectangle))
-			using (SolidBrush outsideBrush = new SolidBrush(outside))
-			{
-				corners.Exclude(path);
-				g.FillRegion(outsideBrush, corners);
-				if (this._borderSize > 0)
-				{
-					using (Pen pen = new Pen(this._borderColor, this._borderSize))
-					{
-						pen.Alignment = PenAlignment.Inset;
-						g.DrawPath(pen, path);
-					}
-				}
-			}
+			RoundedPath.DrawBorder(this, pevent.Graphics, this._borderRadius, this._borderColor, this._borderSize);
 		}
 
 		#endregion

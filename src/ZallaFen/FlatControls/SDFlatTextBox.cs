@@ -303,19 +303,7 @@ namespace ZallaFen.FlatControls
 				}
 				else if (this._borderRadius > 1)
 				{
-					g.SmoothingMode = SmoothingMode.AntiAlias;
-					Color outside = this.Parent != null ? this.Parent.BackColor : SystemColors.Control;
-					using (GraphicsPath path = RoundedPath.Create(rect, this._borderRadius))
-					using (Region corners = new Region(this.ClientRectangle))
-					using (SolidBrush outsideBrush = new SolidBrush(outside))
-					{
-						corners.Exclude(path);
-						g.FillRegion(outsideBrush, corners);
-						if (this._borderSize > 0)
-						{
-							g.DrawPath(pen, path);
-						}
-					}
+					RoundedPath.DrawBorder(this, g, this._borderRadius, borderColor, this._borderSize);
 				}
 				else if (this._borderSize > 0)
 				{

@@ -11,7 +11,6 @@ namespace ZallaFen.Controls.IO
 		public SDFlowLayoutPanel()
 		{
 			this.DoubleBuffered = true;
-			this.SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.AllPaintingInWmPaint, true);
 		}
 	}
 }
