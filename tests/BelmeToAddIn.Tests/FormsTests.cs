@@ -194,10 +194,12 @@ namespace BelmeToAddIn.Tests
 			{
 				// Mono's own file dialog ("Datei laden"): the file name box and the Open button. It
 				// is answered after a second: closing it while it still makes the thumbnails of its
-				// folder's images hangs Mono.
-				if (form.Text == "Datei laden" && ++ticks == 20)
+				// folder's images hangs Mono. It goes to the file's folder first and then opens the
+				// file: a full path is refused with a message box while the dialog's own folder (the
+				// one it remembers, or Desktop) does not exist.
+				if (form.Text == "Datei laden" && (++ticks == 20 || ticks == 40))
 				{
-					form.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = file;
+					form.Controls.OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown).Text = ticks == 20 ? Path.GetDirectoryName(file) : Path.GetFileName(file);
 					form.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == "Open").PerformClick();
 				}
 			});
