@@ -272,14 +272,15 @@ namespace EvveTia
 								{
 									sCodePartNew = sCodePartNew + Environment.NewLine;
 								}
-								sCodePartNew = sCodePartNew + lstResult[i].GetValue("Text").ToString();
+								sCodePartNew = sCodePartNew + lstResult[i].GetValue("Text").ToString().Replace(_CodeMarkup + lstResult[i].GetValue("Language"), _CodeMarkup);
 							}
 						}
 						if (!string.IsNullOrEmpty(sCodePartNew))
 						{
-							// The split keeps the fences inside each Code part. When the result
-							// starts with a fence, its first line (e.g. "```vba") is dropped and
-							// all remaining fences are removed.
+							// The split keeps the fences inside each Code part; each part's
+							// language tag (e.g. "vba" of "```vba") is dropped above. When the
+							// result starts with a fence, its first line is dropped and all
+							// remaining fences are removed.
 							if (sCodePartNew.StartsWith(_CodeMarkup))
 							{
 								sCodePartNew = ZallaFen.StringUtilities.RemoveFirstLines(sCodePartNew, 1).Replace(_CodeMarkup, "");
@@ -328,7 +329,7 @@ namespace EvveTia
 								{
 									sCodePartNew = sCodePartNew + Environment.NewLine;
 								}
-								sCodePartNew = sCodePartNew + lstResult[i].GetValue("Text").ToString();
+								sCodePartNew = sCodePartNew + lstResult[i].GetValue("Text").ToString().Replace(_CodeMarkup + lstResult[i].GetValue("Language"), _CodeMarkup);
 							}
 						}
 						if (!string.IsNullOrEmpty(sCodePartNew))
@@ -1116,8 +1117,7 @@ namespace EvveTia
 
 
 				// Screen updating is switched off while the answer is written and the markers are
-				// turned into bold, then switched back on. If anything throws before that,
-				// updating stays off.
+				// turned into bold, then switched back on, also when anything throws before that.
 				curSelection.Application.ScreenUpdating = false;
 				curSelection.Text = sPostText;
 				// The "***" pass runs first because the "**" pattern would otherwise match inside
@@ -1128,6 +1128,7 @@ namespace EvveTia
 			}
 			catch (Exception ex)
 			{
+				context.Setting.WordApplication.ScreenUpdating = true;
 				context.Setting.ShowError(ex);
 			}
 		}

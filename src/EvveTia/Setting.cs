@@ -2249,8 +2249,9 @@ namespace EvveTia
 
                 if (_vbeEnvironment != null)
                 {
-                    // A handler is added on every module change and never removed, so
-                    // ReloadSingleModuleTask_Finished runs once for each subscription made so far.
+                    // The handler is removed before it is added, so it is subscribed once however
+                    // many module changes come.
+                    _vbeEnvironment.ReloadSingleModuleTask_Finished -= new EventHandler<System.EventArgs>(ReloadSingleModuleTask_Finished);
                     _vbeEnvironment.ReloadSingleModuleTask_Finished += new EventHandler<System.EventArgs>(ReloadSingleModuleTask_Finished);
                     _vbeEnvironment.ReloadSingleModule(e.ModuleName);
                 }

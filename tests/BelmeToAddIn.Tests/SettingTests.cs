@@ -61,6 +61,25 @@ namespace BelmeToAddIn.Tests
 			Assert.Equal("eigene", TestEnvironment.NewSetting(folder: folder, loadLicense: false).OpenAIOrganisation);
 		}
 
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void SetDefault_LeavesTheActiveInisValuesInTheSharedOne(bool perUser)
+		{
+			string folder = TestEnvironment.NewFolder();
+			string shared = Path.Combine(folder, "BelmeTo.ini");
+			File.WriteAllText(perUser ? UserIni(folder) : shared, "OpenAIOrganisation=eigene\r\n");
+			Setting settings = TestEnvironment.NewSetting(folder: folder, loadLicense: false);
+
+			AddInHelpers.ShowForm("frmSettings", settings);
+			Form form = AddInHelpers.GetOpenForm("frmSettings");
+			((Button)form.Controls.Find("btnSetDefault", true).Single()).PerformClick();
+			string text = File.Exists(shared) ? File.ReadAllText(shared) : "";
+			form.Close();
+
+			Assert.Contains("OpenAIOrganisation=eigene", text);
+		}
+
 		#endregion
 
 		#region Licence
@@ -218,6 +237,11 @@ namespace BelmeToAddIn.Tests
 			{
 				AddInHelpers.AssigneCodeToCompletionForm(form, Answer, settings);
 				Assert.Equal("Sub A()\r\n    x = y | z\r\nEnd Sub\r\n", form.CodeControl.Text);
+
+				// Each fence's language line goes, not only the first.
+				AddInHelpers.AssigneCodeToCompletionForm(form, Answer + "\r\n```vba\r\nSub B()\r\nEnd Sub\r\n```", settings);
+				Assert.Equal(new[] { "Sub A()", "    x = y | z", "End Sub", "Sub B()", "End Sub" },
+					form.CodeControl.Text.Split('\n').Select(l => l.TrimEnd('\r')).Where(l => l.Length > 0));
 			}
 		}
 

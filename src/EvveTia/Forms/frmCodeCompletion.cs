@@ -16,8 +16,8 @@ namespace EvveTia.Forms {
     public BelmeTo.OpenAIBackgroundTask CurrentTask { 
       get { return _currentTask; } 
       // Setting a task re-evaluates whether Replace is allowed, because that depends on the task's
-      // CurrentSelection.
-      set { _currentTask = value; ValidateReplaceCodeButton(); }    
+      // CurrentSelection, and lets the switch button start again at the first alternative.
+      set { _currentTask = value; _iCurrentAnswer = 0; ValidateReplaceCodeButton(); }    
     }
 
     #region Events handler

@@ -308,8 +308,8 @@ namespace EvveTia.Forms
                         _clsSettings.IniFileHandler.Read(ActFileName, ZallaFen.IniFileHandler.enuExHandling.ExReturn);
                         string DefaultIniFile = ZallaFen.Routines.AddSlashToPath(_clsSettings.AddInPath, true) + "BelmeTo.ini";
                         // File.Copy without the overwrite flag throws if the target exists, so the
-                        // old default file is removed first.
-                        if (File.Exists(DefaultIniFile))
+                        // old default file is removed first, unless it is the active file itself.
+                        if (File.Exists(DefaultIniFile) && ActFileName != DefaultIniFile)
                         {
                             File.Delete(DefaultIniFile);
                         }
