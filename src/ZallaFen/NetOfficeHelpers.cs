@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using NetOffice.OfficeApi;
 using NetOffice.VBIDEApi;
 using NetOffice.WordApi;
@@ -564,7 +565,8 @@ namespace ZallaFen
                             // Search for first occurence of a procudure in reverse sense up from the line of interest.
                             if (lns[i].StartsWith("Private Function") | lns[i].StartsWith("Public Function") | lns[i].StartsWith("Friend Function") |
                                 lns[i].StartsWith("Private Sub") | lns[i].StartsWith("Public Sub") | lns[i].StartsWith("Friend Sub") |
-                                lns[i].StartsWith("Private Property") | lns[i].StartsWith("Public Property") | lns[i].StartsWith("Friend Property"))
+                                lns[i].StartsWith("Private Property") | lns[i].StartsWith("Public Property") | lns[i].StartsWith("Friend Property") |
+                                lns[i].StartsWith("Function ") | lns[i].StartsWith("Sub ") | lns[i].StartsWith("Property "))
                             {
                                 s = i;
                                 // With comments excluded, the first header found ends the search.
@@ -840,26 +842,27 @@ namespace ZallaFen
         {
             // Get member type first
             MemberType _return = MemberType.mt_Unknown;
-            // The order of the checks matters. A line containing "Function " or "Sub " is classed
-            // that way before any Property check. The match is on a substring anywhere in the
-            // line, so comments or strings that contain these words are also classed as members.
-            if (_codeLine.Contains("Function "))
+            // Only a declaration is a member: after the access keyword and Static, if any, the
+            // line starts with Function, Sub or Property. Comments, strings and calls that
+            // contain these words are not classed as members.
+            string sDeclaration = Regex.Replace(_codeLine.TrimStart(), @"^(?:(?:Public|Private|Friend)\s+)?(?:Static\s+)?", "");
+            if (sDeclaration.StartsWith("Function "))
             {
                 _return = MemberType.mt_Function;
             }
-            else if (_codeLine.Contains("Sub "))
+            else if (sDeclaration.StartsWith("Sub "))
             {
                 _return = MemberType.mt_Sub;
             }
-            else if (_codeLine.Contains("Property Get "))
+            else if (sDeclaration.StartsWith("Property Get "))
             {
                 _return = MemberType.mt_PropertyGetter;
             }
-            else if (_codeLine.Contains("Property Let "))
+            else if (sDeclaration.StartsWith("Property Let "))
             {
                 _return = MemberType.mt_PropertyLetter;
             }
-            else if (_codeLine.Contains("Property Set "))
+            else if (sDeclaration.StartsWith("Property Set "))
             {
                 _return = MemberType.mt_PropertySetter;
             }
@@ -1017,9 +1020,8 @@ namespace ZallaFen
                         if (type != MemberType.mt_Unknown)
                         {
                             VBECodeProcedure info = new VBECodeProcedure(GetCode_ProcName(cLine), _codeModule, _moduleCode, accessibility, type, cLine, i);
-                            // The constructor receives i, and then StartLine is set to i - 1. For
-                            // example, a header at index 5 gets StartLine 4.
-                            info.StartLine = i - 1; // O-based line index
+                            // StartLine is the header's 0-based index i, as given to the constructor.
+                            info.StartLine = i; // O-based line index
                             _return.Add(info);
                         }
                     }

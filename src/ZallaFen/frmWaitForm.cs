@@ -416,6 +416,12 @@ namespace ZallaFen
 
 				}).ContinueWith(t =>
 				{
+					// A failed action closes the form with Abort, which ShowDialog returns to the
+					// caller.
+					if (t.IsFaulted)
+					{
+						this.DialogResult = DialogResult.Abort;
+					}
 					this.Close();
 				}, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
 				}
@@ -427,6 +433,10 @@ namespace ZallaFen
 				mDefaultAction();
 				}).ContinueWith(t =>
 				{
+					if (t.IsFaulted)
+					{
+						this.DialogResult = DialogResult.Abort;
+					}
 					this.Close();
 				}, System.Threading.Tasks.TaskScheduler.FromCurrentSynchronizationContext());
 				}

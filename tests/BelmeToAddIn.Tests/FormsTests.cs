@@ -146,6 +146,16 @@ namespace BelmeToAddIn.Tests
 			Assert.Equal(expected, result);
 		}
 
+		[Fact]
+		public void WaitForm_WhoseActionFails_ClosesWithAbort()
+		{
+			// As the requests that are not streamed open it.
+			using (var form = new ZallaFen.frmWaitForm(s => { throw new InvalidOperationException(s); }, "Anfrage", "Bitte warten ...", "BelmeTo"))
+			{
+				Assert.Equal(DialogResult.Abort, form.ShowDialog());
+			}
+		}
+
 		private static frmOpenAI OpenChat(Setting settings)
 		{
 			settings.OpenAIApiKey = AIServiceFixture.Key;

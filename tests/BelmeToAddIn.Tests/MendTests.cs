@@ -21,6 +21,8 @@ namespace BelmeToAddIn.Tests
 			"Public Function Doppelt(x As Long) As Long\r\n" +
 			"    Doppelt = x * 2\r\n" +
 			"End Function\r\n" +
+			"Sub Ohne()\r\n" +
+			"End Sub\r\n" +
 			"Public Sub Letzte(a As Long)\r\n" +
 			"    Debug.Print a\r\n" +
 			"End Sub";
@@ -34,7 +36,9 @@ namespace BelmeToAddIn.Tests
 		[Theory]
 		[InlineData(1, 1, 2)]
 		[InlineData(6, 3, 6)]
-		[InlineData(9, 7, 9)]
+		[InlineData(11, 9, 11)]
+		// A header without an access keyword.
+		[InlineData(8, 7, 8)]
 		public void GetCode_Context_TakesTheProcedureAtTheCaret_OnItsFirstOrLastLine(int caret, int start, int end)
 		{
 			Setting settings = TestEnvironment.NewSetting(TestEnvironment.NewWord("", "Modul1.bas", Code));

@@ -161,6 +161,14 @@ namespace BelmeToAddIn.Tests
 		}
 
 		[Fact]
+		public void VBECodeModule_ListsOnlyDeclarations_NotLinesThatNameSubOrFunction()
+		{
+			var word = TestEnvironment.NewWord("", "Module1.bas", "Public Sub Eins()\r\n    If IsEmpty(Now()) Then MsgBox \"Function fehlt\"\r\n    Exit Sub ' fertig\r\nEnd Sub\r\nSub Zwei()\r\nEnd Sub");
+
+			Assert.Equal(new[] { "Eins", "Zwei" }, new VBECodeModule(word, "Module1").Procedures.Select(p => p.ProcName));
+		}
+
+		[Fact]
 		public void VBEEnvironment_MapsEveryModulesProcedures_AndReloadsOneModule()
 		{
 			var word = TestEnvironment.NewWord("", "Module1.bas", Code, "Kunde.cls", "Public Function Alter() As Long\r\nEnd Function\r\n");

@@ -242,10 +242,14 @@ namespace BelmeToAddIn.Tests
 			Assert.EndsWith(Environment.NewLine + "Sub A()", result);
 		}
 
-		[Fact]
-		public void ExtractFunctionCalls_TypesTheArgumentsOfACall()
+		[Theory]
+		[InlineData("Sub Main()\r\n    Dim n As Long\r\n    Call Calc(n, 5, \"x\")\r\nEnd Sub")]
+		// A call whose arguments go on in the next line, before Calc.
+		[InlineData("Sub Main()\r\n    Dim n As Long\r\n    Call Zeige(\"Summe\", _\r\n        n)\r\n    Call Calc(n, 5, \"x\")\r\nEnd Sub")]
+		// The parameter's name a stands inside the local total.
+		[InlineData("Sub Main(a As String)\r\n    Dim total As Long\r\n    Call Calc(total, 5, \"x\")\r\nEnd Sub")]
+		public void ExtractFunctionCalls_TypesTheArgumentsOfACall(string code)
 		{
-			string code = "Sub Main()\r\n    Dim n As Long\r\n    Call Calc(n, 5, \"x\")\r\nEnd Sub";
 			var calls = VBECodeAnalyzer.ExtractFunctionCalls(code, VBECodeAnalyzer.ExtractFunctionSignature(code), VBECodeAnalyzer.ExtractVariables(code));
 
 			VBECallFunction calc = Assert.Single(calls, c => c.FunctionName == "Calc");

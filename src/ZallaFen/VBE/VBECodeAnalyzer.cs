@@ -228,9 +228,9 @@ namespace ZallaFen.VBE
 
                             //now we need the parameters of the function.
                             string ZeileStr = lines[GetLineNumber(vbaCode, match.Index) - 1];
-                            // Keeps the text after the first occurrence of the name on that line,
-                            // including the opening "(".
-                            ZeileStr = ZeileStr.Substring(ZeileStr.IndexOf(functionName) + functionName.Length);
+                            // Keeps the text after the matched name on that line, including the
+                            // opening "(". The column is the match's distance from the line start.
+                            ZeileStr = ZeileStr.Substring(match.Index - vbaCode.LastIndexOf('\n', match.Index) - 1 + functionName.Length);
 
                             int CountOpen = CountChar(ZeileStr, "(");
                             int CountClose = CountChar(ZeileStr, ")");
@@ -238,9 +238,9 @@ namespace ZallaFen.VBE
                             // Balanced brackets keep the rest of the line as it is. Otherwise the
                             // text is cut at the n-th ")", n being the number of "(": "(a)) Then"
                             // has 1 open and 2 close, so it is cut at index 2 and gives "(a". If
-                            // there are fewer ")" than "(", the position is -1 and Substring
-                            // throws.
-                            if (CountOpen == CountClose)
+                            // there are fewer ")" than "(", as when the arguments go on in the
+                            // next line, there is no n-th ")" and the rest of the line is kept too.
+                            if (CountOpen >= CountClose)
                             {
                                 Parameters = ZeileStr;
                             }
@@ -286,7 +286,7 @@ namespace ZallaFen.VBE
                     {
                         for (int i = 0; i < signature.Parameters.Count; i++)
                         {
-                            if (VBEParameter.Contains(signature.Parameters[i].Name))
+                            if (Regex.IsMatch(VBEParameter, @"\b" + Regex.Escape(signature.Parameters[i].Name) + @"\b"))
                             {
                                 foundVBEParameter = signature.Parameters[i];
                                 break;
@@ -297,7 +297,7 @@ namespace ZallaFen.VBE
                     {
                         for (int i = 0; i < localVariables.Count; i++)
                         {
-                            if (VBEParameter.Contains(localVariables[i].Name))
+                            if (Regex.IsMatch(VBEParameter, @"\b" + Regex.Escape(localVariables[i].Name) + @"\b"))
                             {
                                 foundVBEParameter = localVariables[i];
                                 break;
