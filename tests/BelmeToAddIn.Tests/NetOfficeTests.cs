@@ -160,6 +160,53 @@ namespace BelmeToAddIn.Tests
 			Assert.Equal(string.Join("\r\n", CodeLines(8, 10)) + "\r\n", module.GetProcedure("Hello").ProcCode);
 		}
 
+		[Theory]
+		[InlineData("Erste", 1, 2)]
+		[InlineData("Letzte", 3, 5)]
+		public void VBECodeModule_ReadsTheWholeProcedure_OnLineOneOrRightAfterAnother(string name, int first, int last)
+		{
+			const string adjoining = "Public Sub Erste()\r\nEnd Sub\r\nPublic Sub Letzte(a As Long)\r\n    Debug.Print a\r\nEnd Sub";
+			var word = TestEnvironment.NewWord("", "Module1.bas", adjoining);
+
+			string code = new VBECodeModule(word, "Module1").GetProcedure(name).ProcCode;
+
+			Assert.Equal(string.Join("\r\n", StringUtilities.SplitInLines(adjoining).Skip(first - 1).Take(last - first + 1)) + "\r\n", code);
+		}
+
+		[Fact]
+		public void VBECodeModule_SelectsAProcedureAtTheModulesEnd_WhoseEndLineCarriesAComment()
+		{
+			var word = TestEnvironment.NewWord("", "Module1.bas", "Option Explicit\r\n' Alter\r\n' in Jahren\r\nPublic Function Alter() As Long\r\nEnd Function ' Ende");
+
+			VBECodeSelection selection = new VBECodeModule(word, "Module1").GetProcedure("Alter").GetCodeSelection();
+
+			Assert.Equal("Public Function Alter() As Long\r\nEnd Function ' Ende\r\n", selection.Code);
+			Assert.Equal("End Function ' Ende".Length, selection.EndColumn);
+		}
+
+		[Fact]
+		public void VBECodeModule_GivesNoPosition_ToADeclareStatement()
+		{
+			var word = TestEnvironment.NewWord("", "Module1.bas", Code.Replace("Option Explicit\r\n", "Option Explicit\r\nPrivate Declare PtrSafe Function GetTickCount Lib \"kernel32\" () As Long\r\n"));
+
+			var module = new VBECodeModule(word, "Module1");
+
+			Assert.Equal(new[] { "Add", "Hello" }, module.Procedures.Where(p => p.GetCodePosition() != null).Select(p => p.ProcName));
+		}
+
+		[Theory]
+		[InlineData("Module1")]
+		[InlineData("Fehlt")]
+		public void VBECodeModule_FillProcedures_ListsTheGivenModulesProcedures(string first)
+		{
+			var word = TestEnvironment.NewWord("", "Module1.bas", Code, "Kunde.cls", "Public Function Alter() As Long\r\nEnd Function\r\n");
+			var module = new VBECodeModule(word, first);
+
+			module.FillProcedures(word.VBE.ActiveVBProject.VBComponents["Kunde"].CodeModule);
+
+			Assert.Equal(new[] { "Alter" }, module.Procedures.Select(p => p.ProcName));
+		}
+
 		[Fact]
 		public void VBEEnvironment_MapsEveryModulesProcedures_AndReloadsOneModule()
 		{
@@ -176,6 +223,17 @@ namespace BelmeToAddIn.Tests
 			Assert.True(TestEnvironment.WaitFor(() => environment.IsLoaded));
 			Assert.Equal("Module1", environment.LastLoadedModule);
 			Assert.Equal(new[] { "Kunde.Alter.True", "Module1.Add.True", "Module1.Hello.True", "Module1.Neu.False" }, rows());
+		}
+
+		[Fact]
+		public void VBEEnvironment_WithoutADocument_LoadsNoModules()
+		{
+			var environment = new VBEEnvironment(TestEnvironment.NewSetting(new NetOffice.WordApi.Application()));
+
+			environment.ReloadEnvironment();
+
+			Assert.True(TestEnvironment.WaitFor(() => environment.IsLoaded));
+			Assert.Empty(environment.MappingTable.Rows);
 		}
 
 		[Fact]

@@ -114,10 +114,12 @@ namespace ZallaFen.VBE
         {
             try
             {
-                // The previous module and name are replaced. The application is built only if none
-                // was given.
+                // The previous module, name and code are replaced. The application is built only if
+                // none was given.
                 _codeModule = module;
                 _sModuleName = _codeModule.Name;
+                _sModuleCode = "";
+                _isValid = true;
                 if (_application == null)
                 {
                     SetApplicationObject();
@@ -125,7 +127,6 @@ namespace ZallaFen.VBE
                 FillCode();
                 FillProcedures();
                 FillDefaultProperties();
-                _isValid = true;
             }
             catch (Exception exc) { }
         }

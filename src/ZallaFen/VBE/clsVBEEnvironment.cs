@@ -272,10 +272,10 @@ namespace ZallaFen.VBE
                     SetProcKind();
 
                     // A caller-supplied start line is kept. A VBIDE lookup only happens when it is
-                    // still 0 after ProcExists.
+                    // still 0 after ProcExists; its 1-based line becomes the 0-based index.
                     if (StartLine == 0)
                     {
-                        StartLine = _CodeModule.get_ProcStartLine(_ProcName, _ProcKind);
+                        StartLine = _CodeModule.get_ProcStartLine(_ProcName, _ProcKind) - 1;
                     }
                     ProcBodyStartLine = _CodeModule.get_ProcBodyLine(_ProcName, _ProcKind);
                     _ProcNoOfLines = _CodeModule.get_ProcCountLines(_ProcName, _ProcKind);
@@ -292,6 +292,8 @@ namespace ZallaFen.VBE
             }
             catch (Exception ex)
             {
+                // A failed query leaves no line data, so the procedure is not reported as existing.
+                _exists = false;
             }
         }
 
@@ -320,7 +322,7 @@ namespace ZallaFen.VBE
         }
 
         /// <summary>
-        /// Sets _exists. It is only ever set to true, never reset to false.
+        /// Sets _exists to true when the procedure is found; it does not reset it to false.
         /// </summary>
         private void ProcExists()
         {
@@ -335,15 +337,15 @@ namespace ZallaFen.VBE
 
                 _moduleCodeLines = StringUtilities.SplitInLines(_moduleCode);
 
-                // The fallback takes a character offset from IndexOf, searching case-insensitively
-                // from index 1, not a line number. A result of -1 (not found) or 0 leaves _exists
-                // false.
+                // The fallback takes the line index of the name's first occurrence, searching
+                // case-insensitively from index 1. Not found gives -1, which leaves _exists false.
                 if (StartLine == 0)
                 {
-                    StartLine = _moduleCode.IndexOf(_ProcName, 1, StringComparison.InvariantCultureIgnoreCase);
+                    int offset = _moduleCode.IndexOf(_ProcName, 1, StringComparison.InvariantCultureIgnoreCase);
+                    StartLine = offset < 0 ? -1 : StringUtilities.SplitInLines(_moduleCode.Substring(0, offset)).Length - 1;
                 }
 
-                if (StartLine > 0)
+                if (StartLine >= 0)
                 {
                     _exists = true;
                 }
@@ -388,20 +390,19 @@ namespace ZallaFen.VBE
                     }
 
 
-                    // Subtracts the lines between the declaration and the body start from the
-                    // VBIDE line count. For example, StartLine 10, ProcBodyStartLine 12 and 20
-                    // counted lines give 10 + 20 - 2 = 28, so indexes 10 through 27 are read.
-                    EndLine = (StartLine + _ProcNoOfLines) - (ProcBodyStartLine - StartLine);
+                    // The VBIDE line count already spans from the procedure's first line (with the
+                    // comments above it). For example, StartLine 10 and 20 counted lines give
+                    // 10 + 20 - 1 = 29, so indexes 10 through 29 are read at most.
+                    EndLine = (StartLine + _ProcNoOfLines) - 1;
 
-                    for (int i = StartLine; i < EndLine; i++)
+                    for (int i = StartLine; i <= EndLine; i++)
                     {
 
-                        // The check is "greater than" rather than "greater than or equal", so when
-                        // i equals the array length the index below throws. The catch then returns
-                        // the lines collected so far.
-                        if (i > _moduleCodeLines.Length)
+                        // Past the last module line the loop stops, and EndLine is the last line
+                        // read.
+                        if (i >= _moduleCodeLines.Length)
                         {
-                            EndLine = i;
+                            EndLine = i - 1;
                             break;
                         }
                         string line = _moduleCodeLines[i];
@@ -828,15 +829,9 @@ namespace ZallaFen.VBE
         /// </summary>
         public void UnsubscribeEvents()
         {
-            ReloadEnvironmentTask_Finished -= new EventHandler<EventArgs>((sender, e) =>
-            {
-                return;
-            });
+            ReloadEnvironmentTask_Finished = null;
 
-            ReloadSingleModuleTask_Finished -= new EventHandler<EventArgs>((sender, e) =>
-            {
-                return;
-            });
+            ReloadSingleModuleTask_Finished = null;
         }
 
         /// <summary>
@@ -917,20 +912,28 @@ namespace ZallaFen.VBE
             // afterwards, so readers never see a partly filled _dicModules.
             Dictionary<string, VBECodeModule> temp = new Dictionary<string, VBECodeModule>();
 
-            if (_wordApplication.ActiveDocument.HasVBProject)
+            try
             {
-                foreach (VBComponent module in _wordApplication.ActiveDocument.VBProject.VBComponents)
+                if (_wordApplication.ActiveDocument.HasVBProject)
                 {
-                    // A module whose construction throws is logged by GetModule and skipped, so
-                    // one bad module does not stop the others from loading. Two components with
-                    // the same name would make Add throw.
-                    VBECodeModule tModule = GetModule(module.Name);
-                    if (tModule != null)
+                    foreach (VBComponent module in _wordApplication.ActiveDocument.VBProject.VBComponents)
                     {
-                        temp.Add(module.Name, tModule);
-                        LogEvent("module " + module.Name + " loaded", false);
+                        // A module whose construction throws is logged by GetModule and skipped, so
+                        // one bad module does not stop the others from loading. Two components with
+                        // the same name would make Add throw.
+                        VBECodeModule tModule = GetModule(module.Name);
+                        if (tModule != null)
+                        {
+                            temp.Add(module.Name, tModule);
+                            LogEvent("module " + module.Name + " loaded", false);
+                        }
                     }
                 }
+            }
+            catch (Exception ex)
+            {
+                // No active document or no access to its project: the modules read so far are kept.
+                LogEvent("Error in loading modules (" + ExHandlerFunctions.ExMessage(ex, true) + ")", false);
             }
 
             // Order: the dictionary must be published before RebuildProcTable reads it, and
@@ -988,9 +991,8 @@ namespace ZallaFen.VBE
 
                 if (_dicModules != null)
                 {
-                    // The old entry is removed here, before the thread starts, because
-                    // FillSingleMethodBackground uses Add, which throws if the key is still
-                    // present.
+                    // The old entry is removed here, before the thread starts; the reload puts the
+                    // module in anew.
                     if (_dicModules.ContainsKey(sModuleName))
                     {
                         _dicModules.Remove(sModuleName);
@@ -1013,7 +1015,13 @@ namespace ZallaFen.VBE
             if (!string.IsNullOrEmpty(_msReloadableModuleName))
             {
                 VBECodeModule temp = new VBECodeModule(_wordApplication, _msReloadableModuleName);
-                _dicModules.Add(_msReloadableModuleName, temp);
+
+                // A full reload may have cleared the dictionary or filled it anew meanwhile.
+                Dictionary<string, VBECodeModule> modules = _dicModules;
+                if (modules != null)
+                {
+                    modules[_msReloadableModuleName] = temp;
+                }
 
                 RebuildSingleModuleProcTable(_msReloadableModuleName);
 
