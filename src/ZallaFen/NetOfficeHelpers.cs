@@ -842,10 +842,10 @@ namespace ZallaFen
         {
             // Get member type first
             MemberType _return = MemberType.mt_Unknown;
-            // Only a declaration is a member: after the access keyword and Static, if any, the
-            // line starts with Function, Sub or Property. Comments, strings and calls that
-            // contain these words are not classed as members.
-            string sDeclaration = Regex.Replace(_codeLine.TrimStart(), @"^(?:(?:Public|Private|Friend)\s+)?(?:Static\s+)?", "");
+            // Only a declaration is a member: after the access keyword and Static or Declare, if
+            // any, the line starts with Function, Sub or Property. Comments, strings and calls
+            // that contain these words are not classed as members.
+            string sDeclaration = Regex.Replace(_codeLine.TrimStart(), @"^(?:(?:Public|Private|Friend)\s+)?(?:Static\s+|Declare\s+(?:PtrSafe\s+)?)?", "");
             if (sDeclaration.StartsWith("Function "))
             {
                 _return = MemberType.mt_Function;
