@@ -249,7 +249,11 @@ namespace BelmeTo
             // again.
             Visible = false;
 
-            messagePanel.Controls.Clear();
+            // Disposing an old child removes it from the panel and releases its handle.
+            for (int n = messagePanel.Controls.Count - 1; n >= 0; n--)
+            {
+                messagePanel.Controls[n].Dispose();
+            }
 
 
             CheckCodeBlocks();
@@ -596,7 +600,11 @@ namespace BelmeTo
         {
             // Line height is the measured height of sample text in the default style's font, plus
             // 1. At 15 px and 10 lines: 16 × 10 + 30 = 190.
-            int h1 = TextRenderer.MeasureText("Text", new Font(codeEditor.Styles[ScintillaNET.Style.Default].Font, codeEditor.Styles[ScintillaNET.Style.Default].Size)).Height + 1;
+            int h1;
+            using (Font font = new Font(codeEditor.Styles[ScintillaNET.Style.Default].Font, codeEditor.Styles[ScintillaNET.Style.Default].Size))
+            {
+                h1 = TextRenderer.MeasureText("Text", font).Height + 1;
+            }
             int h2 = h1 * codeEditor.Lines.Count;
             return h2 + 30;
         }

@@ -38,9 +38,9 @@ namespace BelmeTo
 
         /// <summary>
         /// JSON template for the legacy completions endpoint. The placeholders are replaced as
-        /// text, so the prompt must already be escaped for JSON before it is put in.
+        /// text, so the prompt goes in as a complete JSON string, quotes included.
         /// </summary>
-        private readonly string _requestBodyTextCompletition = "{\"prompt\": \"{prompt}\", \"temperature\": {temperature}, \"max_tokens\": {maxTokens}, \"stream\": {stream}}";
+        private readonly string _requestBodyTextCompletition = "{\"prompt\": {prompt}, \"temperature\": {temperature}, \"max_tokens\": {maxTokens}, \"stream\": {stream}}";
 
         /// <summary>
         /// Holds "stop" after any failure, so callers that loop until LastPromptComplete end
@@ -220,19 +220,19 @@ namespace BelmeTo
                 string boundary = "---------------------------" + DateTime.Now.Ticks.ToString("x");
                 var request = GetRequest(GetRequestUrlFromType(OpenAIRequestType.Files), "POST", "multipart/form-data; boundary=" + boundary);
 
-                using (var stream = request.GetRequestStream())
-                {
-	                // Parts must come in this order: the purpose field, then the file, then the
-	                // closing boundary with its trailing "--". Without that closing line the body
-	                // is incomplete.
-	                WriteFormFieldToRequest(stream, "purpose", purpose, boundary);
-	                WriteFileToRequest(stream, fileName, boundary);
-	                // Write the closing boundary
-	                WriteToStream(stream, $"--{boundary}--\r\n");
-                }
-
                 try
                 {
+                    using (var stream = request.GetRequestStream())
+                    {
+	                    // Parts must come in this order: the purpose field, then the file, then the
+	                    // closing boundary with its trailing "--". Without that closing line the body
+	                    // is incomplete.
+	                    WriteFormFieldToRequest(stream, "purpose", purpose, boundary);
+	                    WriteFileToRequest(stream, fileName, boundary);
+	                    // Write the closing boundary
+	                    WriteToStream(stream, $"--{boundary}--\r\n");
+                    }
+
                     using (var response = request.GetResponse())
                     using (var streamReader = new StreamReader(response.GetResponseStream()))
                     {
@@ -481,15 +481,17 @@ namespace BelmeTo
                 {
                     byte[] buffer = new byte[1024];
                     int bytesRead;
+                    // The decoder keeps the bytes of a multi-byte UTF-8 character split between
+                    // two reads until the rest of it arrives.
+                    Decoder decoder = Encoding.UTF8.GetDecoder();
+                    char[] chars = new char[Encoding.UTF8.GetMaxCharCount(buffer.Length)];
                     OpenAIStreamProcessor osp = new OpenAIStreamProcessor(_engine);
                     
                     // Cancellation is checked only after a read returns, so one more block may be
                     // read after CancelStream is set.
                     while ((bytesRead = responseStream.Read(buffer, 0, buffer.Length)) > 0 && osp.CancelStream == false)
                     {
-                        // A multi-byte UTF-8 character can be split between two reads. The
-                        // processor receives the text exactly as decoded from each block.
-                        string responseChunk = Encoding.UTF8.GetString(buffer, 0, bytesRead);
+                        string responseChunk = new string(chars, 0, decoder.GetChars(buffer, 0, bytesRead, chars, 0));
                         osp.AddChunk(responseChunk);
 
                         OpenAIStreamingEventArgs args = new OpenAIStreamingEventArgs();
@@ -511,6 +513,11 @@ namespace BelmeTo
                     args1.Processor = osp;
                     OnOpenAIStreamingFinished(args1);
                 }
+                else
+                {
+                    _sLastFinisedReason = "stop";
+                    _errors.Add(errorMessage);
+                }
             }
             catch (Exception ex)
             {
@@ -520,6 +527,13 @@ namespace BelmeTo
                 errorMessage += ex.Message;
                 _sLastFinisedReason = "stop";
                 _errors.Add(errorMessage);
+            }
+            finally
+            {
+                // Closing the stream closes its response and frees the connection, also when the
+                // reading was cancelled or failed before the end.
+                if (responseStream != null)
+                    responseStream.Close();
             }
         }
 
@@ -577,9 +591,9 @@ namespace BelmeTo
 
 		private string GetRequestBodyTextCompletition(string prompt)
 		{
-			// The prompt has quotes and line breaks escaped so that it can sit inside the JSON
-			// string literal of the template.
-			string result = _requestBodyTextCompletition.Replace("{prompt}", PurifyPrompt(prompt));
+			// The prompt is written as a JSON string, with quotes, backslashes, line breaks and
+			// other control characters escaped.
+			string result = _requestBodyTextCompletition.Replace("{prompt}", JsonConvert.ToString(PurifyPrompt(prompt)));
 
 			result = result.Replace("{maxTokens}", _maxTokens.ToString());
 			// ToString follows the current culture. Where the decimal mark is a comma, 0.5 would
@@ -595,10 +609,6 @@ namespace BelmeTo
             // removed.
             string sValidated = Regex.Replace(prompt, @"[\u000A\u000B\u000E\u000D]", Environment.NewLine);
 			string result = StringUtilities.RemoveEmptyLines(sValidated, false);
-
-			result = result.Replace("\"", "\\\"");
-			result = result.Replace("\n", "\\n");
-			result = result.Replace("\r", "\\r");
 			return result;
 		}
 

@@ -247,9 +247,13 @@ namespace BelmeTo
 				this.ActiveControl = txtInput;
 
 				// This subscribes on the _client field, not the Client property. It relies on
-				// Client having been read above, which builds _client whenever an API key is set.
-				_client.OpenAIChunk_Recieved += _client_OpenAIChunk_Recieved;
-				_client.OpenAIStreaming_Finished += _client_OpenAIStreaming_Finished;
+				// Client having been read above, which builds _client whenever an API key is set;
+				// without a key there is no client to subscribe to.
+				if (_client != null)
+				{
+					_client.OpenAIChunk_Recieved += _client_OpenAIChunk_Recieved;
+					_client.OpenAIStreaming_Finished += _client_OpenAIStreaming_Finished;
+				}
 
 			}
 			catch (Exception ex)
@@ -284,7 +288,7 @@ namespace BelmeTo
 			if (Client != null)
 			{
 				// A leading space pads counts below 10 to the width of two digits, e.g. " 7 / 20".
-				if (Client.Prompts.Count < 10) { sMessageCount = " "; }
+				if (Client.Prompts.Count - _iStartMessages < 10) { sMessageCount = " "; }
 				sMessageCount += (Client.Prompts.Count - _iStartMessages).ToString() + " / " +
 				(_iMaxPrompts - _iStartMessages).ToString();
 			}
@@ -733,6 +737,7 @@ namespace BelmeTo
 								panelMessages.Controls.Add(pnBoxNew);
 							}
 						}
+						oFD.Dispose();
 					}
 					else
 					{
@@ -752,6 +757,7 @@ namespace BelmeTo
 			}
 			catch (Exception ex)
 			{
+				frmWaitForm.CloseForm();
 				_clsExHandler.ShowException(ex);
 			}
 		}
@@ -862,7 +868,10 @@ namespace BelmeTo
 				}
 			}
 
-			Client.Temperature = dblTemperature;
+			if (CheckClient())
+			{
+				Client.Temperature = dblTemperature;
+			}
 		}
 		#endregion
 
@@ -878,6 +887,7 @@ namespace BelmeTo
 				panelMessages.Controls.Clear();
 				_filePath = "";
 				_fileText = "";
+				_iStartMessages = 0;
 				ShowMessageCount();
 			}
 		}
@@ -962,6 +972,11 @@ namespace BelmeTo
 		private void frmOpenAI_FormClosing(object sender, FormClosingEventArgs e)
 		{
 			_clsSettings.SaveFormPosition(this);
+			if (_client != null)
+			{
+				_client.OpenAIChunk_Recieved -= _client_OpenAIChunk_Recieved;
+				_client.OpenAIStreaming_Finished -= _client_OpenAIStreaming_Finished;
+			}
 		}
 
 		private void btnFile_Click(object sender, EventArgs e)

@@ -92,14 +92,12 @@ namespace OpenAIServer
 		}
 
 		/// <summary>
-		/// Clients may escape the prompt before it is put into the JSON, so line breaks and quotes
-		/// arrive as "\n" and "\"" text; a model reads them as line breaks and quotes, and so does
-		/// the stand-in.
+		/// The message as a model reads it: backslashes and quotes are text, and any line break is
+		/// a line break.
 		/// </summary>
 		private static string ReadAsModel(string message)
 		{
 			return (message ?? "")
-				.Replace("\\r\\n", "\n").Replace("\\n", "\n").Replace("\\r", "\n").Replace("\\\"", "\"")
 				.Replace("\r\n", "\n").Replace('\r', '\n');
 		}
 

@@ -22,10 +22,10 @@ namespace OpenAIServer
 		private static readonly string[] Models = { "gpt-3.5-turbo", "gpt-3.5-turbo-16k", "gpt-3.5-turbo-instruct", "gpt-4", "gpt-4-32k", "gpt-4-turbo", "gpt-4o", "gpt-4o-mini", "o1-preview", "o1-mini", "o3-mini" };
 
 		/// <summary>
-		/// Non-ASCII characters go out as \u escapes, as the service sends them, so a character is
-		/// never split between two blocks of a stream.
+		/// Non-ASCII characters go out as UTF-8 bytes, as the service sends them, so a character
+		/// can be split between two blocks of a stream.
 		/// </summary>
-		private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.EscapeNonAscii };
+		private static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { StringEscapeHandling = StringEscapeHandling.Default };
 
 		private readonly FileStore _files = new FileStore();
 		private HttpListener _listener;

@@ -201,8 +201,9 @@ namespace BelmeToAddIn.Tests
 		public void ApiClient_CompletesStreamsListsModelsAndKeepsFiles()
 		{
 			var client = new OpenAIApiClient(AIServiceFixture.Key, "");
-			// Long enough that the stream's events straddle the client's 1024-byte blocks.
-			string code = string.Join("\n", Enumerable.Range(1, 30).Select(i => "Sub Schritt" + i + "()\n    Debug.Print \"Größe " + i + "\"\nEnd Sub"));
+			// The first line, Chinese text without spaces, comes back as one event of the stream,
+			// longer than two of the client's 1024-byte blocks.
+			string code = string.Concat(Enumerable.Repeat("请解释这段代码的每一个步骤。", 60)) + "\n" + string.Join("\n", Enumerable.Range(1, 30).Select(i => "Sub Schritt" + i + "()\n    Debug.Print \"Größe " + i + "\"\nEnd Sub"));
 			string whole = client.GetCompletionResult(code).ToString();
 			Assert.True(client.LastPromptComplete);
 			Assert.Contains("' Prozedur: Schritt30\nSub Schritt30()\n    Debug.Print \"Größe 30\"\nEnd Sub\n```", whole);
@@ -232,6 +233,60 @@ namespace BelmeToAddIn.Tests
 			Assert.Contains(client.Files, f => f.id == id && f.filename == "daten.jsonl" && f.bytes == "16");
 			Assert.True(client.DeleteFile(id));
 			Assert.DoesNotContain(client.Files, f => f.id == id);
+		}
+
+		[Theory]
+		[InlineData("gpt-3.5-turbo")]
+		[InlineData("gpt-3.5-turbo-instruct")]
+		public void ApiClient_SendsQuotesBackslashesAndLineBreaksAsTheyAre(string engine)
+		{
+			var client = new OpenAIApiClient(AIServiceFixture.Key, "") { Engine = engine };
+
+			OpenAIResponse response = client.GetCompletionResult("Debug.Print \"C:\\Temp\"" + Environment.NewLine + "End Sub");
+
+			Assert.Equal("Antwort auf: Debug.Print \"C:\\Temp\"", response.ToString());
+		}
+
+		[Fact]
+		public void ApiClient_CancelledStreams_LeaveNoConnectionOpen()
+		{
+			var client = new OpenAIApiClient(AIServiceFixture.Key, "") { UseStream = true };
+			client.OpenAIChunk_Recieved += (sender, e) => e.Processor.CancelStream = true;
+
+			// The client opens two connections to a service at a time, so a third stream needs one
+			// that an earlier stream gave back.
+			for (int i = 0; i < 3; i++)
+			{
+				client.StartCompletionResultStreaming(string.Join(" ", Enumerable.Repeat("Wort", 50)), i.ToString());
+			}
+
+			Assert.Empty(client.Errors);
+			Assert.Equal(3, client.Answers.Count);
+		}
+
+		[Fact]
+		public void ApiClient_ServiceUnreachable_UploadAndStreamRecordTheError()
+		{
+			string url = Environment.GetEnvironmentVariable("OPENAI_BASE_URL");
+			OpenAIApiClient client;
+			try
+			{
+				// Nothing listens on port 9.
+				Environment.SetEnvironmentVariable("OPENAI_BASE_URL", "http://127.0.0.1:9/");
+				client = new OpenAIApiClient(AIServiceFixture.Key, "") { UseStream = true };
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("OPENAI_BASE_URL", url);
+			}
+			string file = Path.Combine(TestEnvironment.NewFolder(), "daten.jsonl");
+			File.WriteAllText(file, "{\"prompt\": \"a\"}\n");
+
+			Assert.Equal("", client.UploadFile(file));
+			client.StartCompletionResultStreaming("Hallo", "1");
+
+			Assert.Equal(2, client.Errors.Count);
+			Assert.True(client.LastPromptComplete);
 		}
 	}
 }

@@ -181,6 +181,23 @@ namespace BelmeToAddIn.Tests
 		}
 
 		[Fact]
+		public void Chat_StreamsTheAnswerIntoItsBubble_AndDisposesTheTextBoxesItReplaces()
+		{
+			frmOpenAI chat = OpenChat(TestEnvironment.NewSetting());
+			chat.Client.UseStream = true;
+
+			chat.StartProcessWithPrompt("Hallo Welt");
+
+			var answer = Find<Control>(chat, "panelMessages").Controls.OfType<BelmeToMessageBubble>().Single();
+			var replaced = new List<Control>();
+			answer.CurrentControls.Owner.ControlRemoved += (sender, e) => replaced.Add(e.Control);
+			Assert.True(TestEnvironment.WaitFor(() => !Find<Button>(chat, "buttonGoOn").Visible));
+			Assert.Equal("Antwort auf: Hallo Welt", answer.CurrentControls.Cast<Control>().Single().Text);
+			Assert.NotEmpty(replaced);
+			Assert.All(replaced, c => Assert.True(c.IsDisposed));
+		}
+
+		[Fact]
 		public void Chat_AttachesATextFile_WithANotice_AndItsTextInTheConversation()
 		{
 			Setting settings = TestEnvironment.NewSetting();
