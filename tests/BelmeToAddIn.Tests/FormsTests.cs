@@ -16,7 +16,6 @@ namespace BelmeToAddIn.Tests
 	/// </summary>
 	public class FormsTests : IClassFixture<AIServiceFixture>, IDisposable
 	{
-		// A procedure on the module's first line is not found by the code context, hence the option.
 		private const string Code = "Option Explicit\n\nPublic Function Doppelt(ByVal x As Long) As Long\n    Doppelt = x * 2\nEnd Function";
 
 		private readonly List<Host> _hosts = new List<Host>();
