@@ -861,10 +861,10 @@ namespace EvveTia
 		/// </summary>
 		public void SendEmail(String subject, String body = "")
         {
-            string message = "office@vendor.example";
+            string sRecipient = "office@vendor.example";
 
             // Subject and body are URI-escaped, so line breaks and "&" survive in the mailto link.
-            string sMailto = "mailto:" + message + "?subject=" + Uri.EscapeDataString(subject ?? "");
+            string sMailto = "mailto:" + sRecipient + "?subject=" + Uri.EscapeDataString(subject ?? "");
 
             if (!string.IsNullOrEmpty(body)){
                 sMailto = sMailto + "&body=" + Uri.EscapeDataString(body);

@@ -1295,20 +1295,20 @@ namespace ZallaFen
         /// </summary>
         public static bool GetObjectSavedState(NetOffice.WordApi.Application _application, string _objectName)
         {
-            bool isDone = false;
+            bool isSaved = false;
             try
             {
                 VBComponent comp = _application.ActiveDocument.VBProject.VBComponents[_objectName];
                 if(comp != null)
                 {
-                    isDone = comp.Saved;
+                    isSaved = comp.Saved;
                 }
             }
             catch(Exception e)
             {
                 // Nothing to do here (maybe object does not exist)
             }
-            return isDone;
+            return isSaved;
         }
     }
 }

@@ -276,8 +276,8 @@ namespace ZallaFen.VBE
         {
             try
             {
-                string[] VBEParameters = parameterList.Split(',');
-                foreach (string VBEParameter in VBEParameters)
+                string[] parameters = parameterList.Split(',');
+                foreach (string parameter in parameters)
                 {
                     VBEParameter foundVBEParameter = null;
 
@@ -286,7 +286,7 @@ namespace ZallaFen.VBE
                     {
                         for (int i = 0; i < signature.Parameters.Count; i++)
                         {
-                            if (Regex.IsMatch(VBEParameter, @"\b" + Regex.Escape(signature.Parameters[i].Name) + @"\b"))
+                            if (Regex.IsMatch(parameter, @"\b" + Regex.Escape(signature.Parameters[i].Name) + @"\b"))
                             {
                                 foundVBEParameter = signature.Parameters[i];
                                 break;
@@ -297,7 +297,7 @@ namespace ZallaFen.VBE
                     {
                         for (int i = 0; i < localVariables.Count; i++)
                         {
-                            if (Regex.IsMatch(VBEParameter, @"\b" + Regex.Escape(localVariables[i].Name) + @"\b"))
+                            if (Regex.IsMatch(parameter, @"\b" + Regex.Escape(localVariables[i].Name) + @"\b"))
                             {
                                 foundVBEParameter = localVariables[i];
                                 break;
@@ -320,19 +320,19 @@ namespace ZallaFen.VBE
                     }
                     else
                     {
-                        //VBEParameter is not a argument or a local variable. Maybe a direct value
+                        //parameter is not a argument or a local variable. Maybe a direct value
                         VBEParameter addVBEParameter = new VBEParameter();
                         addVBEParameter.Name = "Unknown";
                         addVBEParameter.DataType = "Unknown";
-                        if (VBEParameter.Contains("\""))
+                        if (parameter.Contains("\""))
                         {
                             addVBEParameter.DataType = "String";
                         }
-                        else if (DataHandler.IsNumeric(VBEParameter))
+                        else if (DataHandler.IsNumeric(parameter))
                         {
                             addVBEParameter.DataType = "Numeric";
                         }
-                        addVBEParameter.DefaultValue = DataHandler.CString(VBEParameter);
+                        addVBEParameter.DefaultValue = DataHandler.CString(parameter);
 
                         callFunction.Parameters.Add(addVBEParameter);
                     }

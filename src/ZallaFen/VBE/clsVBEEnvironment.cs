@@ -53,11 +53,11 @@ namespace ZallaFen.VBE
         /// With selecting startLine from codeModule (should be faster)
         /// </summary>
         /// <param name="ProcName"></param>
-        /// <param name="ModuleName"></param>
-        public VBECodeProcedure(string ProcName, CodeModule ModuleName, string ModuleCode, MemberAccessibility memberAccessibility, MemberType memberType, string signatureLine, int startLine)
+        /// <param name="codeModule"></param>
+        public VBECodeProcedure(string ProcName, CodeModule codeModule, string ModuleCode, MemberAccessibility memberAccessibility, MemberType memberType, string signatureLine, int startLine)
         {
             _ProcName = ProcName;
-            _CodeModule = ModuleName;
+            _CodeModule = codeModule;
             _accessibility = memberAccessibility;
             _memberType = memberType;
             _moduleCode = ModuleCode;
