@@ -332,7 +332,7 @@ namespace BelmeTo
             rtb.BorderStyle = BorderStyle.None;
             rtb.ScrollBars = RichTextBoxScrollBars.None;
             rtb.ContextMenuStrip = contextMenuStrip;
-            rtb.Font = (Font)ZallaFen.GlobalSettings.WinFormsDefaultFont;
+            rtb.Font = ZallaFen.GlobalSettings.WinFormsDefaultFont;
             rtb.WordWrap = true;
             rtb.ReadOnly = true;
             rtb.ForeColor = _TextColor;

@@ -45,7 +45,7 @@ namespace EvveTia
 		{
 			try
 			{
-				System.Drawing.Icon winIcon = GraphicsHelper.GetIconFromImage((System.Drawing.Image)ImageLoader.GetImageFromList((ImageList)settings.ImageList16, 133));
+				System.Drawing.Icon winIcon = GraphicsHelper.GetIconFromImage(ImageLoader.GetImageFromList(settings.ImageList16, 133));
 				switch (formName)
 				{
 					case "frmSettings":
@@ -408,7 +408,7 @@ namespace EvveTia
 							return;
 						}
 						//Den gesamten Codeblock ersetzen
-						if (settings.WordApplication.VBE.ActiveCodePane != null && ((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).Name == frmX.CurrentTask.CurrentSelection.Modulename)
+						if (settings.WordApplication.VBE.ActiveCodePane != null && settings.WordApplication.VBE.ActiveCodePane.CodeModule.Name == frmX.CurrentTask.CurrentSelection.Modulename)
 						{
 							int iL_Start = frmX.CurrentTask.CurrentSelection.StartLine;
 							// The deleted block spans StartLine to EndLine (1-based, inclusive), e.g.
@@ -417,13 +417,13 @@ namespace EvveTia
 							int iLinesToReplace = frmX.CurrentTask.CurrentSelection.EndLine - frmX.CurrentTask.CurrentSelection.StartLine + 1;
 							settings.LogEvent("Replacing Code Lines " + iL_Start + "(" + iLinesToReplace + ")", false);
 
-							((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).DeleteLines(iL_Start, iLinesToReplace);
+							settings.WordApplication.VBE.ActiveCodePane.CodeModule.DeleteLines(iL_Start, iLinesToReplace);
 
 							string[] arrNewLines = ZallaFen.StringUtilities.SplitInLines(sCode_New);
 
 							settings.LogEvent("Inserting new Code Lines " + iL_Start + "(" + arrNewLines.Length + ")", false);
 
-							((NetOffice.VBIDEApi._CodeModule)((NetOffice.VBIDEApi._CodePane)settings.WordApplication.VBE.ActiveCodePane).CodeModule).InsertLines(frmX.CurrentTask.CurrentSelection.StartLine, sCode_New);
+							settings.WordApplication.VBE.ActiveCodePane.CodeModule.InsertLines(frmX.CurrentTask.CurrentSelection.StartLine, sCode_New);
 
 						}
 						if (closeWindow)

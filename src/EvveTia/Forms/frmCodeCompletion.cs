@@ -24,11 +24,11 @@ namespace EvveTia.Forms {
 
     private void frmCodeCompletion_Load(object sender, EventArgs e) {
       #region Load images to buttons
-      this.btnCopyCode.Image = (Image)(SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 18));
-      this.btnNew.Image = (Image)(SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 38));
-      this.btnReplaceCode.Image = (Image)(SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 22));
-      this.btnReload.Image = (Image)(SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 46));
-      this.btnSwitchCode.Image = (Image)(SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 96));
+      this.btnCopyCode.Image = SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 18);
+      this.btnNew.Image = SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 38);
+      this.btnReplaceCode.Image = SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 22);
+      this.btnReload.Image = SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 46);
+      this.btnSwitchCode.Image = SDImages.ImageLoader.GetImageFromList(_settings.ImageList32, 96);
       #endregion
 
       // StartPosition is Manual, so the saved position decides where the window opens.
