@@ -443,8 +443,7 @@ namespace BelmeTo
             // [\w\W] also matches line breaks, and the lazy match ends at the nearest closing
             // fence. An unclosed fence is not matched and stays in the text.
             string tpText = _CodeMarkup + @"[\w\W]*?" + _CodeMarkup;
-            var _CodeBlocks = Regex.Matches(sMessageText, tpText);
-            return _CodeBlocks;
+            return Regex.Matches(sMessageText, tpText);
         }
         MatchCollection _CodeBlocks;
         private void CheckCodeBlocks()
@@ -456,8 +455,7 @@ namespace BelmeTo
 
         public static MatchCollection CheckBoldText(string sMessageText)
         {
-            var _BoldBlocks = Regex.Matches(sMessageText, BoldTextPattern);
-            return _BoldBlocks;
+            return Regex.Matches(sMessageText, BoldTextPattern);
         }
         MatchCollection _BoldBlocks;
         private void CheckBoldText()
@@ -469,8 +467,7 @@ namespace BelmeTo
 
         public static MatchCollection CheckHeaderText(string sMessageText)
         {
-            var _HeaderBlocks = Regex.Matches(sMessageText, HeaderTextPattern);
-            return _HeaderBlocks;
+            return Regex.Matches(sMessageText, HeaderTextPattern);
         }
         MatchCollection _HeaderBlocks;
         private void CheckHeaderText()

@@ -448,8 +448,7 @@ namespace EvveTia
 			// The lazy match pairs each opening fence with the next fence. An unclosed trailing
 			// fence is not matched and stays inside a Text entry.
 			string sPattern = @"```[\w\W]*?```";
-			MatchCollection resultc = Regex.Matches(sMessageText, sPattern);
-			return resultc;
+			return Regex.Matches(sMessageText, sPattern);
 		}
 
 		public static List<ParamString> SplitCodeBlocks(string code)
