@@ -18,7 +18,6 @@ namespace BelmeToAddIn.Tests
 	/// </summary>
 	public class AIServiceTests : IClassFixture<AIServiceFixture>, IDisposable
 	{
-		// The code jobs find no procedure that starts on line 1, so one comes after "Option Explicit".
 		private const string Code = "Option Explicit\n\nPublic Function Doppelt(ByVal x As Long) As Long\n    Doppelt = x * 2\nEnd Function";
 		private const string KeyLine = "OpenAIApiKey=" + AIServiceFixture.Key;
 

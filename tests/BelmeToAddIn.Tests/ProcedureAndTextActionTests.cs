@@ -9,9 +9,10 @@ using ZallaFen.VBE;
 namespace BelmeToAddIn.Tests
 {
 	/// <summary>
-	/// Slips of the first commit that gave wrong results on ordinary input.
+	/// Procedures at the caret, their names, signatures and code, replacing the selected lines, and
+	/// the text action with its markers.
 	/// </summary>
-	public class MendTests : IClassFixture<AIServiceFixture>
+	public class ProcedureAndTextActionTests : IClassFixture<AIServiceFixture>
 	{
 		// The first procedure starts on line 1.
 		private const string Code =
